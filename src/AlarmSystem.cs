@@ -91,11 +91,11 @@ namespace Minetix.Slink
             // mode draws unscaled.
             if (SlinkGame.IsFullScreen)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             }
 
             SpriteBatch.Draw(Texture, new Vector2(this.Position.X + globalX, this.Position.Y + globalY), null, Color.White, 0.0f, ULOrigin, 1.0f, this.axis, 0f);   // foreground

@@ -59,11 +59,11 @@ namespace Minetix.Slink
             {
                 // In full screen the shared transform scales the fixed drawing area to the
                 // display.
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             }
 
             // Text lines are centred horizontally by subtracting half their measured width, and

@@ -23,16 +23,16 @@ namespace Minetix.Slink
         {
             if (SlinkGame.IsFullScreen == true)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                    SpriteSortMode.Deferred,
-                                    SaveStateMode.None,
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                    BlendState.NonPremultiplied,
+                                    null, null, null, null,
                                     SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                  SpriteSortMode.Deferred,
-                                  SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                  BlendState.NonPremultiplied,
+                                  null, null, null, null);
             }
             // Caption is centred by the width of "SLINK", not by its own text, so it sits right of
             // centre.

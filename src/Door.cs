@@ -235,16 +235,16 @@ namespace Minetix.Slink
             // cost per call.
             if (SlinkGame.IsFullScreen == true)
             {
-                SpriteBatch.Begin   (SpriteBlendMode.AlphaBlend,
-                                     SpriteSortMode.Deferred,
-                                     SaveStateMode.SaveState,
+                SpriteBatch.Begin   (SpriteSortMode.Deferred,
+                                     BlendState.NonPremultiplied,
+                                     null, null, null, null,
                                      SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin   (SpriteBlendMode.AlphaBlend,
-                                     SpriteSortMode.Deferred,
-                                     SaveStateMode.SaveState);
+                SpriteBatch.Begin   (SpriteSortMode.Deferred,
+                                     BlendState.NonPremultiplied,
+                                     null, null, null, null);
             }
 
             // Closed doors switch between frame 0 and 2 by IsOpen each draw, overwriting index
@@ -268,7 +268,7 @@ namespace Minetix.Slink
             else if (type.Equals(Constants.DoorTypes.NO_WALL))
             {
                 // NO_WALL draws fully transparent, keeping frame 7 but showing nothing.
-                SpriteBatch.Draw(DoorTexture, pos, new Rectangle(index * FRAME_WIDTH, 0, FRAME_WIDTH, DoorTexture.Height), Color.TransparentWhite, 0.0f, origin, 1.0f, effects, 0.0f);
+                SpriteBatch.Draw(DoorTexture, pos, new Rectangle(index * FRAME_WIDTH, 0, FRAME_WIDTH, DoorTexture.Height), new Color(255, 255, 255, 0), 0.0f, origin, 1.0f, effects, 0.0f);
             }
             else
             {
@@ -298,16 +298,16 @@ namespace Minetix.Slink
 
             if (SlinkGame.IsFullScreen == true)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                    SpriteSortMode.Deferred,
-                                    SaveStateMode.SaveState,
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                    BlendState.NonPremultiplied,
+                                    null, null, null, null,
                                     SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                  SpriteSortMode.Deferred,
-                                  SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                  BlendState.NonPremultiplied,
+                                  null, null, null, null);
             }
 
             SpriteBatch.Draw(MessageTexture,

@@ -68,16 +68,16 @@ namespace Minetix.Slink
             {
                 // FrontToBack sorting with layer depth 1.0 in Draw keeps the cursor on top within
                 // this batch.
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                    SpriteSortMode.FrontToBack,
-                                    SaveStateMode.SaveState,
+                SpriteBatch.Begin(SpriteSortMode.FrontToBack,
+                                    BlendState.NonPremultiplied,
+                                    null, null, null, null,
                                     SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                  SpriteSortMode.FrontToBack,
-                                  SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.FrontToBack,
+                                  BlendState.NonPremultiplied,
+                                  null, null, null, null);
             }
 
             SpriteBatch.Draw(Texture, Position, new Rectangle(curFrame * 32, 0, 32, 32), Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);

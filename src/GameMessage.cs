@@ -112,8 +112,8 @@ namespace Minetix.Slink
         /// </summary>
         public void Draw()
         {
-            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             //Highlight
             SpriteBatch.Draw(Texture, Position, null, new Color(255, 255, 255, 200), 0, Vector2.Zero, 1, SpriteEffects.None, 1);

@@ -269,11 +269,11 @@ namespace Minetix.Slink
             // the whole scene.
             if (SlinkGame.IsFullScreen)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             }
 
             // With Deferred sorting, sprites are drawn in call order. The shadow is drawn first so

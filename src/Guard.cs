@@ -4,11 +4,8 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using BMGLibrary;
 
 namespace Minetix.Slink
@@ -764,13 +761,13 @@ namespace Minetix.Slink
             {
                 // In full screen the shared matrix scales the fixed drawing space to fit the
                 // display.
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred,
-                    SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred,
-                    SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied,
+                    null, null, null, null);
             }
 
             // The shadow is the same frame tinted and drawn from its bottom-centre so it pivots at
@@ -839,7 +836,7 @@ namespace Minetix.Slink
                 sonarScale = 0.2f;
                 frameCount = 0;
             }
-            sonarColor = new Color((byte)255, 0, 0, alpha);
+            sonarColor = new Color((byte)255, (byte)0, (byte)0, alpha);
         }
 
         /// <summary>
@@ -852,12 +849,12 @@ namespace Minetix.Slink
             // first, footsteps on the floor
             if (SlinkGame.IsFullScreen)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
 
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             }
             SpriteBatch.Draw(FootprintTexture, new Vector2(this.Position.X + globalX,
                 this.Position.Y + globalY), null, new Color((byte)255, (byte)69, (byte)0,

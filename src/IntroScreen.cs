@@ -80,16 +80,16 @@ namespace Minetix.Slink
         {
             if (SlinkGame.IsFullScreen == true)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                    SpriteSortMode.Deferred,
-                                    SaveStateMode.None,
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                    BlendState.NonPremultiplied,
+                                    null, null, null, null,
                                     SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                  SpriteSortMode.Deferred,
-                                  SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                  BlendState.NonPremultiplied,
+                                  null, null, null, null);
             }
             // Background and button are drawn in this batch and End is called before the Text
             // draws, so they appear beneath.

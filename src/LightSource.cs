@@ -13,10 +13,8 @@
 #region Using Statements
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 #endregion
 
 namespace Minetix.Slink
@@ -152,7 +150,7 @@ namespace Minetix.Slink
             {
                 int drawOrNot = rnd.Next(0, 2);
                 if (drawOrNot.Equals(0))
-                    drawColor = Color.TransparentWhite;
+                    drawColor = new Color(255, 255, 255, 0);
             }
 
             // Maps half the texture width onto Range, so the drawn radius equals Range. For

@@ -16,10 +16,10 @@ namespace Minetix.Slink
     class LoadScreen
     {
         /// <summary>
-        /// Absolute path; saving throws if the folder does not exist, while loading failures are
-        /// caught and treated as an empty slot.
+        /// In the Data folder beside the program; saving throws if the folder does not exist, while
+        /// loading failures are caught and treated as an empty slot.
         /// </summary>
-        const string FILENAME = "C:\\ExampleStudio\\Slink\\Data\\saves.dat";
+        static readonly string FILENAME = Path.Combine(AppContext.BaseDirectory, "Data", "saves.dat");
         private static Texture2D ScreenTexture = null;
         private static SpriteBatch SpriteBatch = null;
         private static SpriteFont Font = null;
@@ -66,11 +66,11 @@ namespace Minetix.Slink
             // draw pause screen
             if (SlinkGame.IsFullScreen)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             }
 
             // Centred on the 1024x768 layout, then raised 28 pixels.

@@ -7,7 +7,6 @@ using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 using BMGLibrary;
@@ -18,7 +17,7 @@ namespace Minetix.Slink
     {
         #region Fields
 
-        private const string FILENAME = "C:\\BadMilkGames\\Slink\\Data\\levels.dat";
+        private static readonly string FILENAME = Path.Combine(AppContext.BaseDirectory, "Data", "levels.dat");
 
         private int globalX;
         private int globalY;

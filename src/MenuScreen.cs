@@ -93,8 +93,8 @@ namespace Minetix.Slink
         /// </summary>
         public void Draw()
         {
-            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             SpriteBatch.Draw(Texture, Vector2.Zero, Color.White);
             SpriteBatch.Draw(SlinkLogoTexture, new Vector2(Constants.FIXED_DRAWING_WIDTH/2f - 200, -10), Color.White);

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BadMilkGames.Debug;
 
 namespace Minetix.Slink
 {
@@ -125,13 +124,13 @@ namespace Minetix.Slink
                     Position.Y + globalY - 4);
             }
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred, 
-                    SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied, 
+                    null, null, null, null);
             // The empty stand is always drawn. The item is drawn over it only until Accomplished
             // is set, so a stolen item leaves the stand behind.
             SpriteBatch.Draw(EmptyTexture, emptyPosition,
@@ -174,13 +173,13 @@ namespace Minetix.Slink
         public void DrawObjective()
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null);
             SpriteEffects axis = SpriteEffects.None;
             if (Orientation.Equals(Constants.Orientation.NE))
                 axis = SpriteEffects.FlipHorizontally;

@@ -119,16 +119,16 @@ namespace Minetix.Slink
         {
             if (SlinkGame.IsFullScreen == true)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                                  SpriteSortMode.Deferred,
-                                  SaveStateMode.None,
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                                  BlendState.NonPremultiplied,
+                                  null, null, null, null,
                                   SlinkGame.matrix);
             }
             else
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, 
-                                  SpriteSortMode.Deferred,
-                                  SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, 
+                                  BlendState.NonPremultiplied,
+                                  null, null, null, null);
             }
 
             // Origin at the texture centre so rotation and Size scale around the particle's

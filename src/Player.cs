@@ -859,9 +859,9 @@ namespace Minetix.Slink
             Vector2 center = new Vector2(Constants.FRAME_WIDTH, Constants.FRAME_HEIGHT) / 2;
 
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null);
 
 
             SpriteBatch.Draw(
@@ -912,9 +912,9 @@ namespace Minetix.Slink
             Vector2 center = new Vector2(Constants.FRAME_WIDTH / 2, Constants.FRAME_HEIGHT - 8);
 
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.SaveState, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, null, null, null, null);
 
             SpriteBatch.Draw(
                    Texture,
@@ -939,9 +939,9 @@ namespace Minetix.Slink
         public void DrawDecibelMeter()
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             meter.Draw();
             SpriteBatch.End();

@@ -157,7 +157,7 @@ namespace Minetix.Slink
             // cover the whole screen rather than the scaled game area.
             if (SlinkGame.IsFullScreen && SlinkGame.IsWideScreen)
             {
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 SpriteBatch.Draw(SidebarTexture, new Vector2(0, 0),
                             null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
@@ -178,9 +178,9 @@ namespace Minetix.Slink
             // In full screen the scaling matrix maps the fixed drawing area to the display. The
             // hit boxes are in those same unscaled coordinates.
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             // The six icons form a ring around the player in 48-pixel cells. Action is at
             // (-96,-48), lockpick at (-96,0), flashlight at (-48,+20), run at (0,+20), disarm at
@@ -208,9 +208,9 @@ namespace Minetix.Slink
             // The pillar box is drawn first so that the HUD panel and buttons draw over the bars.
             DrawPillarBox();
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             // DRAW HUD
             SpriteBatch.Draw(HUDTexture, new Vector2(10, 10),
                             null, new Color((byte)255, (byte)255, (byte)255, (byte)128), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
@@ -247,9 +247,9 @@ namespace Minetix.Slink
         public void DrawControls()
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             SpriteBatch.Draw(ControlsTexture, new Vector2(Constants.FIXED_DRAWING_WIDTH / 2f - ControlsTexture.Width / 2f, 
                 Constants.FIXED_DRAWING_HEIGHT / 2f - ControlsTexture.Height / 2f),
@@ -270,9 +270,9 @@ namespace Minetix.Slink
         private void DrawLevelHUD()
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             SpriteBatch.Draw(LevelTexture, new Vector2(Constants.FIXED_DRAWING_WIDTH / 2f - LevelTexture.Width / 2f, 3f),
                 null, new Color((byte)255, (byte)255, (byte)255, (byte)128), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
@@ -283,9 +283,9 @@ namespace Minetix.Slink
         public void DrawListen()
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             SpriteBatch.Draw(ListenTexture, new Vector2(108f, 45f),
                 null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
@@ -296,9 +296,9 @@ namespace Minetix.Slink
         public void DrawObjective(Objective objective)
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             
             // The polaroid, the non-theft picture and the text all share the same -5 degree tilt.
             // Their origins step 2 pixels per layer so they stay stacked on the photo.
@@ -312,9 +312,9 @@ namespace Minetix.Slink
             objective.DrawObjective();
 
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             SpriteBatch.Draw(PaperclipTexture, new Vector2(850f, 12f),
                 null, new Color((byte)255, (byte)255, (byte)255, (byte)200), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
@@ -325,9 +325,9 @@ namespace Minetix.Slink
         public void DrawNonTheftObjective(string objectiveText)
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             SpriteBatch.Draw(PolaroidTexture, new Vector2(850f, 20f),
                 null, new Color((byte)255, (byte)255, (byte)255, (byte)200), MathHelper.ToRadians(-5f), Vector2.Zero, 1.0f, SpriteEffects.None, 0);

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BadMilkGames.Debug;
 namespace Minetix.Slink
 {
     /// <summary>
@@ -68,13 +67,13 @@ namespace Minetix.Slink
         public void Draw()
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null);
             // Draw takes position as the top-left corner, but rotation turns about the origin, so
             // the drawn point is moved by half the texture size to keep the spin centred on the
             // texture's middle.

@@ -457,9 +457,9 @@ namespace Minetix.Slink
             if ((Height % FloorTexture.Height) > (FloorTexture.Height / 2f))
                 startPoint++;
 
-            if (SlinkGame.IsFullScreen) Room.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState,
+            if (SlinkGame.IsFullScreen) Room.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null,
                 SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             
             for (int i = 0; i < startPoint; i++)
             {
@@ -1190,9 +1190,9 @@ namespace Minetix.Slink
         {
             int wallTypeInt = (int)WallType;
 
-            if (SlinkGame.IsFullScreen) Room.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState,
+            if (SlinkGame.IsFullScreen) Room.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null,
                 SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             for (int i = NW_Positions.Count - 2; i >= 0; i--)
             {
@@ -1216,9 +1216,9 @@ namespace Minetix.Slink
         public void DrawSouthWalls()
         {
             int wallTypeInt = (int)WallType;
-            if (SlinkGame.IsFullScreen) Room.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState,
+            if (SlinkGame.IsFullScreen) Room.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null,
                 SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             for (int i = SE_Positions.Count - 2; i >= 0; i--)
             {
                 // South walls use the second texture row and alpha 190, so they stay see-through

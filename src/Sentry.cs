@@ -14,10 +14,8 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 using BMGLibrary;
 #endregion
@@ -711,9 +709,9 @@ namespace Minetix.Slink
             // Fullscreen applies the game's scaling matrix so the sprites line up with the scaled
             // view.
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             //Drop shadow
             SpriteBatch.Draw(Texture, new Vector2(Position.X + globalX, Position.Y + globalY),
@@ -780,15 +778,15 @@ namespace Minetix.Slink
                 frameCount = 0;
             }
 
-            sonarColor = new Color(255, 0, 0, alpha);
+            sonarColor = new Color((byte)255, (byte)0, (byte)0, alpha);
         }//____________________________________________ 
 
         public void DrawFootsteps(int globalX, int globalY)
         {
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
                    // The footprint follows the flashlight heading, with a 45° offset that matches
                    // the texture's orientation.

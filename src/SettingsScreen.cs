@@ -98,8 +98,8 @@ namespace Minetix.Slink
         {
             // In fullscreen every draw goes through SlinkGame.matrix, so the fixed pixel positions
             // below keep their layout at any back buffer size.
-            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
 
             // Centres the panel on the fixed drawing area, then lifts it 28 pixels above true
             // centre.

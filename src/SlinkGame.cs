@@ -17,7 +17,7 @@ namespace Minetix.Slink
     public class SlinkGame : Microsoft.Xna.Framework.Game
     {
         #region Member Fields
-        private const string FILENAME = @"C:\BadMilkGames\Slink\Data\settings.dat";
+        private static readonly string FILENAME = Path.Combine(AppContext.BaseDirectory, "Data", "settings.dat");
 
         private GraphicsDeviceManager graphics;
         private SpriteBatch spriteBatch;
@@ -101,6 +101,24 @@ namespace Minetix.Slink
         public static bool IsFullScreen = false;
         public static Matrix matrix;
 
+        // Batch states that XNA 3.1 set on the device after Begin (see DrawLightMap,
+        // ClearAlphaToOne and the lightmap pass in Draw).
+        private static readonly BlendState LightBlend = new BlendState
+        {
+            ColorSourceBlend = Blend.DestinationAlpha, ColorDestinationBlend = Blend.One, ColorBlendFunction = BlendFunction.Add,
+            AlphaSourceBlend = Blend.One, AlphaDestinationBlend = Blend.Zero
+        };
+        private static readonly BlendState AlphaClearBlend = new BlendState
+        {
+            ColorSourceBlend = Blend.One, ColorDestinationBlend = Blend.Zero, AlphaSourceBlend = Blend.One,
+            AlphaDestinationBlend = Blend.Zero, ColorWriteChannels = ColorWriteChannels.Alpha
+        };
+        private static readonly BlendState MultiplyBlend = new BlendState
+        {
+            ColorSourceBlend = Blend.Zero, ColorDestinationBlend = Blend.SourceColor, ColorBlendFunction = BlendFunction.Add,
+            AlphaSourceBlend = Blend.Zero, AlphaDestinationBlend = Blend.SourceColor
+        };
+
         #endregion
 
         #region Constructor (Initialize, Start)
@@ -111,9 +129,9 @@ namespace Minetix.Slink
         {
             graphics = new GraphicsDeviceManager(this);
 
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.PrimaryScreen;
-            USER_WIDTH = screen.Bounds.Width;
-            USER_HEIGHT = screen.Bounds.Height;
+            DisplayMode screen = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
+            USER_WIDTH = screen.Width;
+            USER_HEIGHT = screen.Height;
 
             // Widescreen means the monitor's width-to-height ratio is larger than the fixed
             // drawing ratio. For example, a 1920x1080 screen (1.78) counts as widescreen against a
@@ -142,13 +160,9 @@ namespace Minetix.Slink
             graphics.PreferredBackBufferWidth = Constants.FIXED_DRAWING_WIDTH;
             graphics.PreferredBackBufferHeight = Constants.FIXED_DRAWING_HEIGHT;
 
-            System.Windows.Forms.Form f = (System.Windows.Forms.Form)System.Windows.Forms.Control.FromHandle(Window.Handle);
-            // Hides the window's control box, removing its minimise, maximise and close buttons.
-            f.ControlBox = false;
-
-            // Multisampling is requested here. The lightmap later copies the device's multisample
-            // type so it can be drawn over the back buffer.
-            graphics.PreferMultiSampling = true;
+            // Multisampling is not requested: a display without multisampled visuals (Xvfb)
+            // cannot create the device. The lightmap copies the device's sample count.
+            graphics.PreferMultiSampling = false;
             // Update and Draw run once per frame with variable elapsed time, not at a fixed 60 Hz.
             IsFixedTimeStep = false;
 
@@ -307,7 +321,8 @@ namespace Minetix.Slink
             // Create a new SpriteBatch, which can be used to draw textures.
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
-            blurEffect = Content.Load<Effect>(@"Effects//Blur");
+            // MonoGame's SpriteEffect stands in for the Blur shader, which can't be built here.
+            blurEffect = new SpriteEffect(GraphicsDevice);
 
             // Load Fonts.
             introFont = Content.Load<SpriteFont>(@"Fonts//introFont");
@@ -401,18 +416,18 @@ namespace Minetix.Slink
 
                 if (IsFullScreen)
                 {
-                    spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred,
-                        SaveStateMode.None, matrix);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive,
+                        null, null, null, null, matrix);
                 }
                 else
                 {
-                    spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null);
                 }
 
                 // The marker is shifted down by half a frame height so that it sits at the
                 // sprite's feet rather than its centre.
                 spriteBatch.Draw(clickTexture, new Vector2(clickPosition.X + xCamTravel, clickPosition.Y + yCamTravel + (Constants.FRAME_HEIGHT / 2f)),
-                    null, new Color(255, 255, 255, opacity), 0, new Vector2(clickTexture.Width / 2f,
+                    null, new Color((byte)255, (byte)255, (byte)255, opacity), 0, new Vector2(clickTexture.Width / 2f,
                     clickTexture.Height / 2f), .6f, SpriteEffects.None, 1);
 
                 spriteBatch.End();
@@ -504,7 +519,7 @@ namespace Minetix.Slink
 
         private void CalculateFPS(GameTime gameTime, Player player)
         {
-            float timeDifference = (float)gameTime.ElapsedRealTime.TotalSeconds;
+            float timeDifference = (float)gameTime.ElapsedGameTime.TotalSeconds;
             framecount++;
             timeSinceLastUpdate += timeDifference;
 
@@ -520,7 +535,7 @@ namespace Minetix.Slink
 
             if (player != null)
             {
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
                 spriteBatch.DrawString(testFont, " FPS: " + fps.ToString() + " - " + player.Position,
                     Vector2.Zero, Color.Red);
 
@@ -543,11 +558,8 @@ namespace Minetix.Slink
                 region = new Rectangle(0, 0, Constants.FIXED_DRAWING_WIDESCREEN_WIDTH, Constants.FIXED_DRAWING_WIDESCREEN_HEIGHT);
             }
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-
             // Set the sampler state to wrap mode so the texture will tile instead of smear.
-            GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.LinearWrap, null, null, null);
 
             // The source rectangle covers the whole screen while the sampler wraps, so the small
             // tile repeats across the background.
@@ -654,7 +666,7 @@ namespace Minetix.Slink
         private void PrepareLights()
         {
             // Set the render target.
-            GraphicsDevice.SetRenderTarget(0, lightMap);
+            GraphicsDevice.SetRenderTarget(lightMap);
 
             // Clear the lightmap.
             GraphicsDevice.Clear(new Color(12, 12, 12, 255));
@@ -818,11 +830,11 @@ namespace Minetix.Slink
             ClearAlphaToOne();
 
             // Unset texture before trying to resolve it.
-            GraphicsDevice.SetRenderTarget(0, null);
+            GraphicsDevice.SetRenderTarget(null);
 
             // This seems to work to get rid of artifact from using a render target; not to
             // mention that it's way faster than the SetData() way.
-            sceneTexture = lightMap.GetTexture();
+            sceneTexture = lightMap;
         }
 
         /// <summary>
@@ -835,17 +847,11 @@ namespace Minetix.Slink
             // have written alpha and would otherwise scale this one's contribution.
             ClearAlphaToOne();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-
             // Light accumulation blend: result = source * destinationAlpha + destination * 1.
             // ClearAlphaToOne runs first, so destination alpha is 1 and every light is added at
             // full strength on top of the lights already drawn.
-            GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-            GraphicsDevice.RenderState.SourceBlend = Blend.DestinationAlpha;
-            GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
-
             // Separate alpha blending keeps the alpha channel out of the colour blend set above.
-            GraphicsDevice.RenderState.SeparateAlphaBlendEnabled = true;
+            spriteBatch.Begin(SpriteSortMode.Deferred, LightBlend, null, null, null, null);
 
             light.Draw(spriteBatch, globalX, globalY);
             spriteBatch.End();
@@ -1962,15 +1968,14 @@ namespace Minetix.Slink
         {
             PresentationParameters pp = GraphicsDevice.PresentationParameters;
 
-            // The auto depth-stencil settings are changed on the device's presentation parameters
+            // The depth-stencil setting is changed on the device's presentation parameters
             // before the render target is created.
-            pp.EnableAutoDepthStencil = true;
-            pp.AutoDepthStencilFormat = DepthFormat.Depth32;
+            pp.DepthStencilFormat = DepthFormat.Depth24;
 
-            // The lightmap matches the back buffer size and multisampling. It is rebuilt whenever
+            // The lightmap matches the back buffer size and sample count. It is rebuilt whenever
             // fullscreen changes the buffer.
-            lightMap = new RenderTarget2D(GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, 1,
-                SurfaceFormat.Color, pp.MultiSampleType, pp.MultiSampleQuality);
+            lightMap = new RenderTarget2D(GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, false,
+                SurfaceFormat.Color, DepthFormat.None, pp.MultiSampleCount, RenderTargetUsage.PreserveContents);
         }
 
         /// <summary>
@@ -1987,17 +1992,11 @@ namespace Minetix.Slink
                 region = new Rectangle(0, 0, Constants.FIXED_DRAWING_WIDESCREEN_WIDTH, Constants.FIXED_DRAWING_WIDESCREEN_HEIGHT);
             }
 
-            // Change the color channel.
-            GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.Alpha;
-
-            // Blending is off, so the texture's alpha replaces whatever alpha the buffer held
-            // across the whole region.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            // Only the alpha channel is written, and blending is off, so the texture's alpha
+            // replaces whatever alpha the buffer held across the whole region.
+            spriteBatch.Begin(SpriteSortMode.Deferred, AlphaClearBlend);
             spriteBatch.Draw(alphaClearTexture, region, Color.White);
             spriteBatch.End();
-
-            // Change the color channel back.
-            GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.All;
         }
         #endregion
 
@@ -2594,37 +2593,24 @@ namespace Minetix.Slink
                 player.Draw();
 
                 // Set the lightmap as a parameter for the Shader effect.
-                blurEffect.Parameters["Texture"].SetValue(lightMap.GetTexture());
+                blurEffect.Parameters["Texture"].SetValue(lightMap);
 
-                blurEffect.Begin();   // Begin the Effect.
-
+                // Multiply blend: result = backbuffer * lightmap colour. Dark areas of the
+                // lightmap darken the scene already drawn, and white leaves it unchanged. The
+                // effect's pass is applied by the batch; the blend state is the batch's own, so it
+                // does not stay in effect for map.DrawSecondPass and the HUD.
                 if (IsFullScreen)
                 {
-                    // SaveState restores device states after End. Without it, the blend states set
-                    // below would remain in effect for map.DrawSecondPass and the HUD.
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred,
-                        SaveStateMode.SaveState, matrix);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, MultiplyBlend,
+                        null, null, null, blurEffect, matrix);
                 }
                 else
                 {
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred,
-                        SaveStateMode.SaveState);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, MultiplyBlend,
+                        null, null, null, blurEffect);
                 }
-                // Begin the effect pass.
-                EffectPass effectPass = blurEffect.CurrentTechnique.Passes[0];
-                // Multiply blend: result = backbuffer * lightmap colour. Dark areas of the
-                // lightmap darken the scene already drawn, and white leaves it unchanged.
-                GraphicsDevice.RenderState.SourceBlend = Blend.Zero;
-                GraphicsDevice.RenderState.DestinationBlend = Blend.SourceColor;
-                GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
-
-                effectPass.Begin();
-                spriteBatch.Draw(lightMap.GetTexture(), Vector2.Zero, Color.White);
+                spriteBatch.Draw(lightMap, Vector2.Zero, Color.White);
                 spriteBatch.End();
-                effectPass.End();
-
-                // end the Effect.
-                blurEffect.End();
 
                 // Draw the locator for the stairs.
                 player.DrawLocator();

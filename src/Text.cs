@@ -78,8 +78,8 @@ namespace Minetix.Slink
             ShadowPosition.Y = Position.Y + Constants.TEXT_SHADOW_OFFSET;
             // Each call runs its own Begin and End, so Draw must not be called while this
             // SpriteBatch is already inside a Begin.
-            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, SlinkGame.matrix);
-            else SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            if (SlinkGame.IsFullScreen) SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, SlinkGame.matrix);
+            else SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             // The shadow is drawn first so the main text ends up on top of it.
             SpriteBatch.DrawString(Font, text, ShadowPosition, Constants.TEXT_SHADOW_COLOR, Rotation, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
             SpriteBatch.DrawString(Font, text, Position, color, Rotation, Vector2.Zero, 1.0f, SpriteEffects.None, 0);

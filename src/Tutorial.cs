@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Minetix.Slink.Managers;
 
 
 
-using BadMilkGames.Debug;
 namespace Minetix.Slink
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Minetix.Slink.Managers;
-using BadMilkGames.Debug;
 
 namespace Minetix.Slink
 {
@@ -119,13 +117,13 @@ namespace Minetix.Slink
                     Position.Y + globalY + WALL_BOUNDING_SPHERE_DIAMETER + 2.5f);
             }
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.SaveState, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null);
             SpriteBatch.Draw(DoorTexture, position,
                 new Rectangle((int)(i*WINDOW_FRAME_WIDTH),0,(int)WINDOW_FRAME_WIDTH,DoorTexture.Height),
                 new Color(HighlightColor.R,HighlightColor.G,HighlightColor.B,(byte)190),
@@ -206,13 +204,13 @@ namespace Minetix.Slink
                     Position.Y + globalY + WALL_BOUNDING_SPHERE_DIAMETER + 2.5f);
             }
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.SaveState, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null);
             SpriteBatch.Draw(WindowTexture, position,
                 new Rectangle((int)(index*WINDOW_FRAME_WIDTH),0,(int)WINDOW_FRAME_WIDTH,WindowTexture.Height),
                 new Color(HighlightColor.R, HighlightColor.G, HighlightColor.B, (byte)190),
@@ -237,13 +235,13 @@ namespace Minetix.Slink
             // at alpha 100, lands over the text rather than under it.
             text.Draw(s, Color.Gold);
             if (SlinkGame.IsFullScreen)
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.SaveState, SlinkGame.matrix);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null, SlinkGame.matrix);
             else
-                SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                    SpriteSortMode.Deferred,
-                    SaveStateMode.SaveState);
+                SpriteBatch.Begin(SpriteSortMode.Deferred,
+                    BlendState.NonPremultiplied,
+                    null, null, null, null);
             SpriteBatch.Draw(MessageTexture, position, null,
                 new Color((byte)255, (byte)255, (byte)255, (byte)100), 0,
                 new Vector2(MessageTexture.Width / 2f, MessageTexture.Height / 2f),
