@@ -115,7 +115,7 @@ namespace Minetix.Slink
 
                 // Level order in the file defines the index passed in, so entry 0 is the first
                 // LEVEL element in document order.
-                XmlNodeList xmlNodeList = xmlDoc.SelectNodes("LEVELS//LEVEL");
+                XmlNodeList xmlNodeList = xmlDoc.SelectNodes("LEVELS/LEVEL");
 
                 if (index < xmlNodeList.Count)
                 {

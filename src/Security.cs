@@ -85,12 +85,13 @@ namespace Minetix.Slink
 
         /// <summary>
         /// Snaps a direction in radians to one of eight compass vectors in 60 and 30 degree bands;
-        /// angles outside 0 to 2 pi, and the band from 11 pi/6 to pi/6, give +X. Diagonals are not
-        /// normalised, so their length is about 1.41.
+        /// the angle is first taken into 0 to 2 pi, and the band from 11 pi/6 to pi/6 gives +X.
+        /// Diagonals are not normalised, so their length is about 1.41.
         /// </summary>
         public virtual Vector3 GetFacingVector(float currDirection)
         {
             Vector3 result;
+            currDirection = ((currDirection % MathHelper.TwoPi) + MathHelper.TwoPi) % MathHelper.TwoPi;
             if (currDirection < MathHelper.Pi / 3 && currDirection >= MathHelper.Pi / 6)
             {
                 result = new Vector3(1, 1, 0);

@@ -448,6 +448,7 @@ namespace Minetix.Slink
             map.ResetMap();
             FailedSteal = false;
             WrongObjective = false;
+            awaitingTarget = false;
             if (gameMessage != null)
             {
                 gameMessage.TipIndex = 0;
@@ -488,8 +489,10 @@ namespace Minetix.Slink
                         // In tutorial mode.
                         if ((CurrentMode).Equals(Constants.GameModes.TUTORIAL))
                         {
-                            // Only tutorial players get the tutorial reference. In GAME mode the
-                            // field is left as Player sets it.
+                            // Only tutorial players get the tutorial reference, a fresh one each
+                            // run since escaping replaces its tips. In GAME mode the field is left
+                            // as Player sets it.
+                            tutorial = new Tutorial();
                             player.tutorial = tutorial;
                         }
 
@@ -2065,8 +2068,8 @@ namespace Minetix.Slink
         protected override void Update(GameTime gameTime)
         {
             // Escape opens the quit confirmation screen and does not exit directly. It does this
-            // from any state, including menus.
-            if (Keyboard.GetState().IsKeyDown(Keys.Escape))
+            // only once a level has built the player, since that screen runs over the game.
+            if (Keyboard.GetState().IsKeyDown(Keys.Escape) && player != null)
             {
                 CurrentState = Constants.GameStates.EXIT;
             }
@@ -2225,6 +2228,7 @@ namespace Minetix.Slink
                 gameMessage.DisplayMessage = true;
                 map.Update(player, globalX, globalY, gameTime, gameMessage);
                 CurrentState = Constants.GameStates.LOSE_GAME;
+                return;
             }
 
             if (map.IsAlertSounded)
