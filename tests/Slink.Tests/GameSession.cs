@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Minetix.Slink;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Slink.Tests
+{
+    /// <summary>
+    /// Runs the real game with Run() in a window on the test display (DISPLAY, Xvfb) and drives it
+    /// from another thread as a player would: xdotool moves, clicks and presses keys, and the
+    /// game's private state is read through reflection. The window sits at (0,0), so screen and
+    /// game coordinates agree.
+    /// </summary>
+    sealed class GameSession : GameComponent
+    {
+        private readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
+        public new readonly SlinkGame Game;
+
+        private GameSession(SlinkGame game) : base(game)
+        {
+            Game = game;
+        }
+
+        // MonoGame binds its graphics to the first thread that makes a game, so every game of
+        // the test run is made and run on this one thread, one after another.
+        private static readonly BlockingCollection<Action> gameThreadJobs = StartGameThread();
+
+        private static BlockingCollection<Action> StartGameThread()
+        {
+            BlockingCollection<Action> jobs = new BlockingCollection<Action>();
+            new Thread(() =>
+            {
+                foreach (Action job in jobs.GetConsumingEnumerable())
+                {
+                    job();
+                }
+            }) { IsBackground = true }.Start();
+            return jobs;
+        }
+
+        /// <summary>Runs a new game on the game thread and the script on this one; the script's failure fails the test.</summary>
+        public static void Play(Action<GameSession> script)
+        {
+            ResetFiles();
+            GameSession session = null;
+            Exception gameFailure = null;
+            ManualResetEventSlim started = new ManualResetEventSlim();
+            ManualResetEventSlim ended = new ManualResetEventSlim();
+            gameThreadJobs.Add(() =>
+            {
+                try
+                {
+                    // Not disposed: disposing a game shuts SDL down, and the next game's GL
+                    // context then crashes in Mesa when it is made on this same thread.
+                    SlinkGame game = new SlinkGame();
+                    session = new GameSession(game);
+                    game.Components.Add(session);
+                    started.Set();
+                    game.Run();
+                }
+                catch (Exception e)
+                {
+                    gameFailure = e;
+                }
+                started.Set();
+                ended.Set();
+            });
+            started.Wait();
+            try
+            {
+                if (gameFailure == null)
+                {
+                    session.WaitFor(() => true, 60);
+                    script(session);
+                }
+            }
+            finally
+            {
+                xdotool("keyup Escape mouseup 1 mouseup 3");
+                if (session != null)
+                {
+                    session.queue.Enqueue(session.Game.Exit);
+                }
+                ended.Wait();
+            }
+            if (gameFailure != null)
+            {
+                throw new Exception("the game failed", gameFailure);
+            }
+        }
+
+        /// <summary>Settings and the save slot start each test as shipped.</summary>
+        public static void ResetFiles()
+        {
+            string data = Path.Combine(AppContext.BaseDirectory, "Data");
+            File.WriteAllText(Path.Combine(data, "settings.dat"),
+                "<SETTINGS><MUSIC>0.5</MUSIC><SOUND>0.5</SOUND><FULLSCREEN>False</FULLSCREEN></SETTINGS>");
+            File.Delete(Path.Combine(data, "saves.dat"));
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            Action action;
+            while (queue.TryDequeue(out action))
+            {
+                action();
+            }
+        }
+
+        /// <summary>Runs an action on the game's thread between two updates and waits for it.</summary>
+        public T Do<T>(Func<T> action)
+        {
+            T result = default(T);
+            Exception error = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            queue.Enqueue(() =>
+            {
+                try { result = action(); }
+                catch (Exception e) { error = e; }
+                done.Set();
+            });
+            Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "the game stopped updating");
+            if (error != null)
+            {
+                throw new Exception("action on the game thread failed", error);
+            }
+            return result;
+        }
+
+        public void Do(Action action)
+        {
+            Do(() => { action(); return 0; });
+        }
+
+        public string State => Get<object>("CurrentState").ToString();
+
+        /// <summary>A private field of the game (or of an object given as owner).</summary>
+        public T Get<T>(string name, object owner = null)
+        {
+            owner = owner ?? Game;
+            return (T)Field(owner, name).GetValue(owner);
+        }
+
+        public void Set(string name, object value, object owner = null)
+        {
+            owner = owner ?? Game;
+            Field(owner, name).SetValue(owner, value);
+        }
+
+        /// <summary>Calls a private method of the game on its thread.</summary>
+        public object Call(string name, params object[] args)
+        {
+            return Do(() => Game.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(Game, args));
+        }
+
+        private static FieldInfo Field(object owner, string name)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        public Player Player => Get<Player>("player");
+        public Map Map => Get<Map>("map");
+        public GameMessage Message => Get<GameMessage>("gameMessage");
+        public BMGLibrary.SoundManager Sound => Get<BMGLibrary.SoundManager>("sound");
+
+        /// <summary>Polls until the condition holds; false when the time runs out.</summary>
+        public bool WaitFor(Func<bool> condition, double seconds = 30)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.Elapsed.TotalSeconds < seconds)
+            {
+                if (Do(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        public void Until(Func<bool> condition, string what, double seconds = 30)
+        {
+            Assert.True(WaitFor(condition, seconds), "timed out waiting for " + what + " (state " + State + ")");
+        }
+
+        /// <summary>Presses and holds long enough for the game to read the button once a frame.</summary>
+        public void Click(float x, float y, int button = 1)
+        {
+            xdotool(string.Format("mousemove {0} {1} mousedown {2} sleep 0.6 mouseup {2} sleep 0.3", (int)x, (int)y, button));
+        }
+
+        public void Move(float x, float y)
+        {
+            xdotool(string.Format("mousemove {0} {1} sleep 0.3", (int)x, (int)y));
+        }
+
+        public void Key(string key)
+        {
+            xdotool("keydown " + key + " sleep 0.6 keyup " + key + " sleep 0.3");
+        }
+
+        /// <summary>Turns the mouse wheel: button 4 is up, 5 is down.</summary>
+        public void Wheel(int button, int clicks)
+        {
+            xdotool(string.Format("click --repeat {0} --delay 300 {1}", clicks, button));
+        }
+
+        /// <summary>The screen position of a world point, from the camera that centres the player.</summary>
+        public Vector2 Screen(Vector2 world)
+        {
+            return Do(() => new Vector2(world.X + Get<int>("globalX"), world.Y + Get<int>("globalY")));
+        }
+
+        /// <summary>From the menu, through the intro, into play of the given level.</summary>
+        public void StartLevel(int level)
+        {
+            Until(() => State == "BOOT", "boot");
+            Click(512, 384);
+            Until(() => State == "MENU", "menu");
+            Do(() => Set("CurrentLevel", level));
+            Click(700, 480);
+            Until(() => State == "DIALOG", "intro");
+            Click(512, 698);
+            Until(() => State == "GAME", "play");
+        }
+
+        private static void xdotool(string args)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
+            {
+                p.WaitForExit();
+            }
+        }
+    }
+}
