@@ -103,17 +103,17 @@ namespace Minetix.Slink
 
         // Batch states that XNA 3.1 set on the device after Begin (see DrawLightMap,
         // ClearAlphaToOne and the lightmap pass in Draw).
-        private static readonly BlendState LightBlend = new BlendState
+        private readonly BlendState LightBlend = new BlendState
         {
             ColorSourceBlend = Blend.DestinationAlpha, ColorDestinationBlend = Blend.One, ColorBlendFunction = BlendFunction.Add,
             AlphaSourceBlend = Blend.One, AlphaDestinationBlend = Blend.Zero
         };
-        private static readonly BlendState AlphaClearBlend = new BlendState
+        private readonly BlendState AlphaClearBlend = new BlendState
         {
             ColorSourceBlend = Blend.One, ColorDestinationBlend = Blend.Zero, AlphaSourceBlend = Blend.One,
             AlphaDestinationBlend = Blend.Zero, ColorWriteChannels = ColorWriteChannels.Alpha
         };
-        private static readonly BlendState MultiplyBlend = new BlendState
+        private readonly BlendState MultiplyBlend = new BlendState
         {
             ColorSourceBlend = Blend.Zero, ColorDestinationBlend = Blend.SourceColor, ColorBlendFunction = BlendFunction.Add,
             AlphaSourceBlend = Blend.Zero, AlphaDestinationBlend = Blend.SourceColor

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -32,6 +33,10 @@ namespace Slink.Tests
         // the test run is made and run on this one thread, one after another.
         private static readonly BlockingCollection<Action> gameThreadJobs = StartGameThread();
 
+        // Every game stays referenced: a finalized one frees its graphics against a window that
+        // is gone, which kills the test run with an X error.
+        private static readonly List<SlinkGame> games = new List<SlinkGame>();
+
         private static BlockingCollection<Action> StartGameThread()
         {
             BlockingCollection<Action> jobs = new BlockingCollection<Action>();
@@ -60,6 +65,7 @@ namespace Slink.Tests
                     // Not disposed: disposing a game shuts SDL down, and the next game's GL
                     // context then crashes in Mesa when it is made on this same thread.
                     SlinkGame game = new SlinkGame();
+                    games.Add(game);
                     session = new GameSession(game);
                     game.Components.Add(session);
                     started.Set();
