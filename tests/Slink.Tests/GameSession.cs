@@ -50,10 +50,16 @@ namespace Slink.Tests
             return jobs;
         }
 
-        /// <summary>Runs a new game on the game thread and the script on this one; the script's failure fails the test.</summary>
-        public static void Play(Action<GameSession> script)
+        /// <summary>
+        /// Runs a new game on the game thread and the script on this one; the script's failure
+        /// fails the test. The Data files start as shipped unless kept from the game before.
+        /// </summary>
+        public static void Play(Action<GameSession> script, bool keepData = false)
         {
-            ResetFiles();
+            if (!keepData)
+            {
+                ResetFiles();
+            }
             GameSession session = null;
             Exception gameFailure = null;
             ManualResetEventSlim started = new ManualResetEventSlim();
@@ -205,26 +211,52 @@ namespace Slink.Tests
             Assert.True(WaitFor(condition, seconds), "timed out waiting for " + what + " (state " + State + ")");
         }
 
-        /// <summary>Presses and holds long enough for the game to read the button once a frame.</summary>
+        /// <summary>
+        /// A click the game cannot miss however slowly it runs: the move, the press and the
+        /// release are each held over two updates, so that at least one whole update reads each.
+        /// </summary>
         public void Click(float x, float y, int button = 1)
         {
-            xdotool(string.Format("mousemove {0} {1} mousedown {2} sleep 0.6 mouseup {2} sleep 0.3", (int)x, (int)y, button));
+            Input(string.Format("mousemove {0} {1}", (int)x, (int)y));
+            Input("mousedown " + button);
+            Input("mouseup " + button);
+        }
+
+        public void Click(Vector2 at, int button = 1)
+        {
+            Click(at.X, at.Y, button);
+        }
+
+        public void Click(Rectangle box, int button = 1)
+        {
+            Click(box.Center.X, box.Center.Y, button);
         }
 
         public void Move(float x, float y)
         {
-            xdotool(string.Format("mousemove {0} {1} sleep 0.3", (int)x, (int)y));
+            Input(string.Format("mousemove {0} {1}", (int)x, (int)y));
         }
 
         public void Key(string key)
         {
-            xdotool("keydown " + key + " sleep 0.6 keyup " + key + " sleep 0.3");
+            Input("keydown " + key);
+            Input("keyup " + key);
         }
 
         /// <summary>Turns the mouse wheel: button 4 is up, 5 is down.</summary>
         public void Wheel(int button, int clicks)
         {
-            xdotool(string.Format("click --repeat {0} --delay 300 {1}", clicks, button));
+            for (int i = 0; i < clicks; i++)
+            {
+                Input("click " + button);
+            }
+        }
+
+        private void Input(string step)
+        {
+            xdotool(step);
+            Do(() => { });
+            Do(() => { });
         }
 
         /// <summary>The screen position of a world point, from the camera that centres the player.</summary>
@@ -233,17 +265,46 @@ namespace Slink.Tests
             return Do(() => new Vector2(world.X + Get<int>("globalX"), world.Y + Get<int>("globalY")));
         }
 
-        /// <summary>From the menu, through the intro, into play of the given level.</summary>
+        public PlayerInterface Ui => Get<PlayerInterface>("ui");
+
+        /// <summary>
+        /// From the boot screen and the menu's Start (which always loads level 0) into play of the
+        /// given level: a later level is loaded from the intro as the end-of-level click does.
+        /// </summary>
         public void StartLevel(int level)
         {
             Until(() => State == "BOOT", "boot");
             Click(512, 384);
             Until(() => State == "MENU", "menu");
-            Do(() => Set("CurrentLevel", level));
-            Click(700, 480);
+            Click(Do(() => Get<MenuScreen>("menu").GetStartBoundingBox()));
             Until(() => State == "DIALOG", "intro");
-            Click(512, 698);
+            if (level > 0)
+            {
+                Do(() => { Set("CurrentLevel", level); Set("CurrentState", Constants.GameStates.LOAD); });
+                Until(() => State == "DIALOG", "intro of level " + level);
+            }
+            Click(Do(() => Get<IntroScreen>("intro").GetBoundingBox()));
             Until(() => State == "GAME", "play");
+        }
+
+        /// <summary>Sets the player down, standing, at a point of a room.</summary>
+        public void Place(Vector2 position, int room)
+        {
+            Do(() =>
+            {
+                Player.bMove = false;
+                Player.Position = position;
+                Player.LastPosition = position;
+                Player.CurrentRoom = (byte)room;
+            });
+        }
+
+        /// <summary>A right click on the player opens the action ring; a click on an icon chooses.</summary>
+        public void ChooseAction(Func<PlayerInterface, Rectangle> icon)
+        {
+            Click(512, 384, 3);
+            Until(() => Player.ActionMenu, "the action ring");
+            Click(Do(() => icon(Ui)));
         }
 
         private static void xdotool(string args)

@@ -1,3 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Minetix.Slink;
 using Xunit;
 
 namespace Slink.Tests
@@ -22,6 +31,371 @@ namespace Slink.Tests
             {
                 s.Until(() => s.State == "MENU", "the menu", 30);
             });
+        }
+
+        [Fact]
+        public void MenuStartShowsTheIntroOfLevelZeroAndContinueStartsPlay()
+        {
+            GameSession.Play(s =>
+            {
+                ToMenu(s);
+                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Until(() => s.State == "DIALOG", "the intro");
+                s.Do(() =>
+                {
+                    IntroScreen intro = s.Get<IntroScreen>("intro");
+                    string hint = s.Get<string>("hintText");
+                    Assert.Equal(LevelName(0), intro.Title);
+                    Assert.Equal(s.Map.Intro, intro.Intro);
+                    Assert.NotEqual("", intro.Intro);
+                    Assert.Contains(hint, Constants.HINTS);
+                    Assert.Equal("TIP: " + hint, s.Get<string>("Hint", intro));
+                    Assert.Equal(Constants.GameModes.TUTORIAL, s.Get<Constants.GameModes>("CurrentMode"));
+                });
+                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Until(() => s.State == "GAME", "play");
+            });
+        }
+
+        [Fact]
+        public void MenuQuitShowsTheDemoSplashWhoseClickEndsTheProgram()
+        {
+            GameSession.Play(s =>
+            {
+                ToMenu(s);
+                ClickOn(s, () => s.Get<MenuScreen>("menu").GetQuitBoundingBox());
+                s.Until(() => s.State == "DEMO_SPLASH", "the demo splash");
+                ManualResetEventSlim exiting = new ManualResetEventSlim();
+                s.Do(() => s.Game.Exiting += (sender, e) => exiting.Set());
+                s.Click(512, 384);
+                Assert.True(exiting.Wait(TimeSpan.FromSeconds(10)), "Run() did not return after the click on the demo splash");
+            });
+        }
+
+        [Fact]
+        public void JoystickPausesWithTheTimerHeldAndAClickResumes()
+        {
+            GameSession.Play(s =>
+            {
+                s.StartLevel(0);
+                ClickOn(s, () => Ui(s).GetJoystickBoundingBox());
+                s.Until(() => s.State == "PAUSE", "pause");
+                DateTime held = s.Do(() => s.Get<GameTimer>("gameTimer").Time);
+                Color[] pixels = Grab(s, new Rectangle(262, 209, 500, 350));
+                Assert.True(Array.FindAll(pixels, c => c == new Color(128, 128, 128)).Length > 100000, "the controls are not shown");
+                Assert.True(Array.FindAll(pixels, c => c.R > 200 && c.G < 120 && c.B < 60).Length > 50, "PAUSED is not shown");
+                Thread.Sleep(3000);
+                Assert.Equal(held, s.Do(() => s.Get<GameTimer>("gameTimer").Time));
+                Assert.Equal("PAUSE", s.State);
+                ClickOn(s, () => Ui(s).GetJoystickBoundingBox());
+                s.Until(() => s.State == "GAME", "play again");
+                s.Until(() => s.Get<GameTimer>("gameTimer").Time < held, "the timer to run on", 10);
+            });
+        }
+
+        [Fact]
+        public void SettingsPanelStepsVolumesTogglesFullscreenAndIsSavedForTheNextStart()
+        {
+            string written = null;
+            GameSession.Play(s =>
+            {
+                s.StartLevel(0);
+                ClickOn(s, () => Ui(s).GetSettingsBoundingBox());
+                s.Until(() => s.State == "SETTINGS", "the settings panel");
+                SettingsScreen settings = s.Get<SettingsScreen>("settings");
+                // Volumes at the ends of their range: a step past an end stays there, a step back moves 5.
+                s.Do(() => { settings.MusicValue = 1f; settings.MusicDisplay = 100; settings.SoundValue = 0f; settings.SoundDisplay = 0; });
+                ClickOn(s, () => settings.GetMusicUpBoundingBox());
+                ClickOn(s, () => settings.GetMusicDownBoundingBox());
+                ClickOn(s, () => settings.GetSoundDownBoundingBox());
+                ClickOn(s, () => settings.GetSoundUpBoundingBox());
+                s.Until(() => settings.MusicDisplay == 95 && settings.SoundDisplay == 5, "music 95 and sound 5");
+                Assert.Equal(0.95f, settings.MusicValue);
+                Assert.Equal(0.05f, settings.SoundValue);
+                ClickOn(s, () => settings.GetFullscreenBoundingBox());
+                s.Until(() => settings.IsFullScreen && SlinkGame.IsFullScreen, "fullscreen on");
+                ClickOn(s, () => settings.GetFullscreenBoundingBox());
+                s.Until(() => !settings.IsFullScreen && !SlinkGame.IsFullScreen, "fullscreen off");
+                ClickOn(s, () => Ui(s).GetSettingsBoundingBox());
+                s.Until(() => s.State == "GAME", "play after closing the panel");
+                written = File.ReadAllText(SettingsFile);
+                Assert.Equal("<SETTINGS><MUSIC>0.95</MUSIC><SOUND>0.05</SOUND><FULLSCREEN>False</FULLSCREEN></SETTINGS>", written);
+            });
+            // Play resets settings.dat before the game starts, so the next start's read is run again on the file written above.
+            GameSession.Play(s =>
+            {
+                File.WriteAllText(SettingsFile, written);
+                s.Call("LoadGameSettings");
+                s.Do(() =>
+                {
+                    SettingsScreen settings = s.Get<SettingsScreen>("settings");
+                    Assert.Equal(95, settings.MusicDisplay);
+                    Assert.Equal(5, settings.SoundDisplay);
+                    Assert.False(settings.IsFullScreen);
+                    Assert.Equal(0.95f, Volumes(s)["Music"]);
+                    Assert.Equal(0.05f, Volumes(s)["Game"]);
+                });
+            });
+        }
+
+        [Fact]
+        public void SaveSlotIsEmptyThenShowsTheReachedChapterAndResumesThere()
+        {
+            GameSession.Play(s =>
+            {
+                s.StartLevel(0);
+                LoadScreen load = s.Get<LoadScreen>("load");
+                ClickOn(s, () => Ui(s).GetLoadBoundingBox());
+                s.Until(() => s.State == "SAVE" && load.DataLoaded, "the save slot");
+                Assert.Equal("- EMPTY -", s.Do(() => s.Get<string>("SaveData", load).Trim()));
+                ClickOn(s, () => Ui(s).GetLoadBoundingBox());
+                s.Until(() => s.State == "GAME", "play after closing the slot");
+
+                // Level 0 is won: its end screen's click reaches chapter 1.
+                s.Do(() => s.Set("CurrentState", Constants.GameStates.END_LEVEL));
+                ClickAt(s, 512, 384);
+                s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(1), "chapter 1's intro");
+                // Back to the menu and into level 0 again.
+                s.Do(() => s.Set("CurrentState", Constants.GameStates.MENU));
+                s.Until(() => s.State == "MENU", "menu");
+                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(0), "level 0's intro");
+                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Until(() => s.State == "GAME", "play");
+
+                ClickOn(s, () => Ui(s).GetLoadBoundingBox());
+                s.Until(() => s.State == "SAVE" && load.DataLoaded, "the save slot");
+                string[] slot = s.Do(() => s.Get<string>("SaveData", load)).Split("\r\n");
+                Assert.Equal("CHAPTER 1", slot[0]);
+                Assert.True((DateTime.Now - DateTime.Parse(slot[1].Substring(3))).TotalMinutes < 5, "the slot's date " + slot[1]);
+                ClickOn(s, () => load.GetLoadBoundingBox());
+                s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(1), "chapter 1's intro");
+                Assert.Equal(1, s.Do(() => s.Get<int>("CurrentLevel")));
+            });
+        }
+
+        [Fact]
+        public void AbortIconAndEscapeOpenTheQuitScreenWhoseNoReturnsAndYesEnds()
+        {
+            GameSession.Play(s =>
+            {
+                s.StartLevel(0);
+                QuitScreen quit = s.Get<QuitScreen>("quit");
+                ClickOn(s, () => Ui(s).GetAbortBoundingBox());
+                s.Until(() => s.State == "EXIT", "the quit screen");
+                ClickOn(s, () => quit.GetNoBoundingBox());
+                s.Until(() => s.State == "GAME", "play");
+                PressKey(s, "Escape");
+                s.Until(() => s.State == "EXIT", "the quit screen on Escape");
+                ClickOn(s, () => quit.GetYesBoundingBox());
+                s.Until(() => s.State == "DEMO_SPLASH", "the demo splash");
+            });
+        }
+
+        [Fact]
+        public void MusicFollowsTheScreensAndAMenuClickPlaysSelect()
+        {
+            GameSession.Play(s =>
+            {
+                ToMenu(s);
+                WaitMusic(s, "menu");
+                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Until(() => s.State == "DIALOG", "the intro");
+                Assert.True(s.Do(() => Playing(s).ContainsKey("select")), "the menu click played no select");
+                WaitMusic(s, "endlevel");
+                Assert.False(s.Do(() => s.Sound.IsPlaying("menu")), "menu music plays on the intro");
+
+                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Until(() => s.State == "GAME", "play");
+                WaitMusic(s, "game");
+                Assert.False(s.Do(() => s.Sound.IsPlaying("endlevel")), "intro music plays in the game");
+
+                // Level 1 is won: the end screen, then level 2, a non-theft level, with its own music.
+                s.Do(() => { s.Set("CurrentLevel", 1); s.Set("CurrentState", Constants.GameStates.END_LEVEL); });
+                WaitMusic(s, "endlevel");
+                Assert.False(s.Do(() => s.Sound.IsPlaying("game")), "game music plays on the end screen");
+                ClickAt(s, 512, 384);
+                s.Until(() => s.State == "DIALOG", "level 2's intro");
+                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Until(() => s.State == "GAME", "play");
+                WaitMusic(s, "game2");
+
+                s.Do(() => s.Set("CurrentState", Constants.GameStates.LOSE_GAME));
+                WaitMusic(s, "endlevel");
+                Assert.False(s.Do(() => s.Sound.IsPlaying("game2")), "game music plays on the lose screen");
+                Thread.Sleep(5000);
+                ClickAt(s, 512, 384);
+                s.Until(() => s.State == "MENU", "the menu");
+                WaitMusic(s, "menu");
+                Assert.False(s.Do(() => s.Sound.IsPlaying("endlevel")), "end music plays on the menu");
+            });
+        }
+
+        [Fact]
+        public void SettingsVolumesReachThePlayingMusicAndTheGameSounds()
+        {
+            GameSession.Play(s =>
+            {
+                s.StartLevel(0);
+                HoldMusic(s, "game");
+                SoundEffectInstance music = s.Do(() => Playing(s)["game"]);
+                ClickOn(s, () => Ui(s).GetSettingsBoundingBox());
+                s.Until(() => s.State == "SETTINGS", "the settings panel");
+                SettingsScreen settings = s.Get<SettingsScreen>("settings");
+                ClickOn(s, () => settings.GetMusicUpBoundingBox());
+                ClickOn(s, () => settings.GetSoundDownBoundingBox());
+                s.Until(() => music.Volume == 0.55f, "the playing music at 0.55");
+                Assert.Same(music, s.Do(() => Playing(s)["game"]));
+                Assert.Equal(0.45f, s.Do(() => Volumes(s)["Game"]));
+                s.Do(() => s.Sound.StopAll());
+            });
+        }
+
+        [Fact]
+        public void AfterTheLastLevelTheGameShowsTheDemoSplash()
+        {
+            GameSession.Play(s =>
+            {
+                ToMenu(s);
+                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Until(() => s.State == "DIALOG", "the intro");
+                s.Do(() => { s.Set("CurrentLevel", 2); s.Set("CurrentState", Constants.GameStates.LOAD); });
+                s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(2), "level 2's intro");
+                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Until(() => s.State == "GAME", "play");
+                // Level 2 is won: the end screen's click goes past the last level.
+                s.Do(() => s.Set("CurrentState", Constants.GameStates.END_LEVEL));
+                ClickAt(s, 512, 384);
+                s.Until(() => s.State == "DEMO_SPLASH", "the demo splash");
+                Assert.Equal(3, s.Do(() => s.Get<int>("CurrentLevel")));
+            });
+        }
+
+        private static readonly string SettingsFile = Path.Combine(AppContext.BaseDirectory, "Data", "settings.dat");
+
+        private static void ToMenu(GameSession s)
+        {
+            s.Click(512, 384);
+            s.Until(() => s.State == "MENU", "the menu");
+        }
+
+
+        private static PlayerInterface Ui(GameSession s)
+        {
+            return s.Get<PlayerInterface>("ui");
+        }
+
+        /// <summary>Clicks the middle of a box the game reports.</summary>
+        private static void ClickOn(GameSession s, Func<Rectangle> box)
+        {
+            Rectangle r = s.Do(box);
+            ClickAt(s, r.Center.X, r.Center.Y);
+        }
+
+        /// <summary>
+        /// Holds the button down until the game has read it in a frame, then releases it: in play
+        /// a frame can take longer than GameSession.Click's hold when the machine is busy.
+        /// </summary>
+        private static void ClickAt(GameSession s, int x, int y)
+        {
+            Input(s, string.Format("mousemove {0} {1} mousedown 1", x, y), "mouseup 1");
+        }
+
+        private static void PressKey(GameSession s, string key)
+        {
+            Input(s, "keydown " + key, "keyup " + key);
+        }
+
+        private static void Input(GameSession s, string down, string up)
+        {
+            foreach (string args in new[] { down, up })
+            {
+                using (Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
+                {
+                    p.WaitForExit();
+                }
+                Thread.Sleep(100);
+                s.Do(() => { });
+                s.Do(() => { });
+            }
+        }
+
+        /// <summary>The upper-cased name of a level in Data/levels.dat, as the intro shows it.</summary>
+        private static string LevelName(int index)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(BMGLibrary.Utility.DecryptData(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "levels.dat"))));
+            return doc.SelectNodes("LEVELS/LEVEL")[index]["NAME"].InnerText.ToUpper();
+        }
+
+        private static Dictionary<string, SoundEffectInstance> Playing(GameSession s)
+        {
+            return s.Get<Dictionary<string, SoundEffectInstance>>("playing", s.Sound);
+        }
+
+        private static Dictionary<string, float> Volumes(GameSession s)
+        {
+            return s.Get<Dictionary<string, float>>("volumes", s.Sound);
+        }
+
+        private static void WaitMusic(GameSession s, string cue)
+        {
+            s.Until(() => s.Sound.IsPlaying(cue), cue + " music");
+        }
+
+        /// <summary>
+        /// Waits for a music cue to play, then swaps its instance for a looping one, as the real
+        /// tracks were long and the placeholder WAVs last one second: it then only stops when the
+        /// game stops it (a test that holds music stops all sound at its end).
+        /// </summary>
+        private static void HoldMusic(GameSession s, string cue)
+        {
+            s.Until(() => s.Sound.IsPlaying(cue), cue + " music");
+            s.Do(() =>
+            {
+                SoundEffectInstance track = s.Get<Dictionary<string, SoundEffect>>("effects", s.Sound)[cue].CreateInstance();
+                track.IsLooped = true;
+                track.Volume = Playing(s)[cue].Volume;
+                s.Sound.Stop(cue);
+                track.Play();
+                Playing(s)[cue] = track;
+            });
+        }
+
+        /// <summary>The pixels of an area of the next frame, read when the game has drawn it.</summary>
+        private static Color[] Grab(GameSession s, Rectangle area)
+        {
+            FrameGrab grab = s.Do(() =>
+            {
+                FrameGrab g = new FrameGrab(s.Game, area);
+                s.Game.Components.Add(g);
+                return g;
+            });
+            Assert.True(grab.Done.Wait(TimeSpan.FromSeconds(10)), "no frame drawn");
+            s.Do(() => s.Game.Components.Remove(grab));
+            return grab.Pixels;
+        }
+
+        private sealed class FrameGrab : DrawableGameComponent
+        {
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            public Color[] Pixels;
+            private readonly Rectangle area;
+
+            public FrameGrab(Game game, Rectangle area) : base(game)
+            {
+                this.area = area;
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
+                if (!Done.IsSet)
+                {
+                    Pixels = new Color[area.Width * area.Height];
+                    GraphicsDevice.GetBackBufferData(area, Pixels, 0, Pixels.Length);
+                    Done.Set();
+                }
+            }
         }
     }
 }
