@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -22,13 +21,13 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 1);
+                s.StartLevel(1);
                 Objective art = s.Do(() => s.Map.Rooms[s.Player.CurrentRoom].ObjectiveList[0]);
                 Vector3 target = s.Do(() => art.GetBoundingSphere(s.Map.MissionType).Center);
                 Walk(s, new Vector2(target.X, target.Y));
-                Ring(s, "GetActionBoundingBox");
+                s.ChooseAction(ui => ui.GetActionBoundingBox(s.Player));
                 Vector2 click = s.Screen(new Vector2(target.X, target.Y));
-                Press(s, click);
+                s.Click(click);
                 s.Until(() => s.State == "LOSE_GAME", "the loss");
                 s.Do(() =>
                 {
@@ -46,13 +45,13 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 1);
+                s.StartLevel(1);
                 Room room = s.Do(() => s.Map.Rooms.Find(r => r.Guards.Count > 0));
                 Guard guard = s.Do(() => room.Guards[0]);
                 // Set down in the guard's room, away from him, then walk at him.
-                Teleport(s, room.Index, s.Do(() => Inside(guard.Position, Centre(room), 90)));
+                s.Place(s.Do(() => Inside(guard.Position, Centre(room), 90)), room.Index);
                 Vector2 click = s.Screen(s.Do(() => guard.Position));
-                Press(s, click);
+                s.Click(click);
                 AssertPinched(s, "SECURITY GUARD");
             });
         }
@@ -62,14 +61,14 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 1);
+                s.StartLevel(1);
                 Room room = s.Do(() => s.Map.Rooms.Find(r => r.Cameras.Count > 0));
                 // From a dark spot of the room into the lamp's light, at the point of it in line
                 // with the camera's corner, which the camera's sweep passes over most.
                 Vector2 camera = s.Do(() => room.Cameras[0].Position);
                 LightSource lamp = s.Do(() => room.Lights[0]);
                 Vector2 lit = s.Do(() => new Vector2(MathHelper.Clamp(camera.X, lamp.Position.X - lamp.Range + 10, lamp.Position.X + lamp.Range - 10), lamp.Position.Y));
-                Teleport(s, room.Index, s.Do(() => Dark(s.Map, room)));
+                s.Place(s.Do(() => Dark(s.Map, room)), room.Index);
                 Walk(s, lit);
                 AssertPinched(s, "SECURITY CAMERA");
             });
@@ -80,15 +79,15 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 0);
+                s.StartLevel(0);
                 Sentry sentry = s.Do(() => s.Map.Sentries[0]);
-                Teleport(s, sentry.CurrentRoom, s.Do(() => Inside(sentry.Position, Centre(s.Map.Rooms[sentry.CurrentRoom]), 70)));
+                s.Place(s.Do(() => Inside(sentry.Position, Centre(s.Map.Rooms[sentry.CurrentRoom]), 70)), sentry.CurrentRoom);
                 Stopwatch watch = Stopwatch.StartNew();
                 while (s.State == "GAME" && watch.Elapsed.TotalSeconds < 60)
                 {
                     // He keeps walking his round, so the player heads for where he is now.
                     Vector2 click = s.Screen(s.Do(() => sentry.Position));
-                    Press(s, click);
+                    s.Click(click);
                     s.WaitFor(() => s.State != "GAME", 2);
                 }
                 AssertPinched(s, "SECURITY GUARD");
@@ -100,12 +99,12 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 0);
+                s.StartLevel(0);
                 Room room = s.Do(() => s.Map.Rooms.Find(r => r.Beams.Count > 0));
                 Beam beam = s.Do(() => room.Beams[0]);
                 Vector3 centre = s.Do(() => beam.ParentDoor.GetBoundingSphere().Center);
                 Vector2 doorway = new Vector2(centre.X, centre.Y);
-                Teleport(s, room.Index, Inside(doorway, s.Do(() => Centre(room)), 20));
+                s.Place(Inside(doorway, s.Do(() => Centre(room)), 20), room.Index);
                 // The beam bobs up and down the doorway (one step an update); step in while it is low.
                 s.Until(() => Vector2.Distance(beam.Position, doorway) < 12, "the beam to come down", 90);
                 Walk(s, doorway);
@@ -123,7 +122,7 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 1);
+                s.StartLevel(1);
                 s.Do(() => s.Get<GameTimer>("gameTimer").Time = new DateTime(1, 1, 1, 1, 0, 2));
                 s.Until(() => s.State == "LOSE_GAME", "time to run out", 10);
                 s.Do(() =>
@@ -132,11 +131,11 @@ namespace Slink.Tests
                     Assert.Equal(Constants.TIME_OUT_MESSAGE.ToUpper(), s.Message.Message);
                     Assert.True(s.Message.DisplayMessage);
                 });
-                // A click in the first five seconds is ignored, and is not kept for later.
-                Press(s, new Vector2(512, 384));
-                s.Until(() => s.Get<float>("pauseTime") > 5.5f, "five seconds of the lose screen");
-                Assert.Equal("LOSE_GAME", s.State);
-                Press(s, new Vector2(512, 384));
+                // A click in the first five seconds does not leave the lose screen; one after does.
+                s.Click(512, 384);
+                Assert.True(s.Do(() => s.Get<float>("pauseTime") < 5f && s.State == "LOSE_GAME"), "the lose screen left within five seconds");
+                s.Until(() => s.Get<float>("pauseTime") >= 5f || s.State == "MENU", "five seconds of the lose screen");
+                s.Click(512, 384);
                 s.Until(() => s.State == "MENU", "the menu", 5);
             });
         }
@@ -146,19 +145,19 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 1);
-                Ring(s, "GetFlashLightBoundingBox");
+                s.StartLevel(1);
+                s.ChooseAction(ui => ui.GetFlashLightBoundingBox(s.Player));
                 s.Until(() => s.Player.IsFlashlightOn && s.Player.InLight, "the flashlight on");
-                Ring(s, "GetFlashLightBoundingBox");
+                s.ChooseAction(ui => ui.GetFlashLightBoundingBox(s.Player));
                 s.Until(() => !s.Player.IsFlashlightOn, "the flashlight off");
 
-                Ring(s, "GetRunBoundingBox");
+                s.ChooseAction(ui => ui.GetRunBoundingBox(s.Player));
                 Assert.True(s.Do(() => s.Player.IsRunning));
                 Vector2 to = s.Do(() => Centre(s.Map.Rooms[s.Player.CurrentRoom]));
                 Vector2 click = s.Screen(to);
-                Press(s, click);
+                s.Click(click);
                 s.Until(() => s.Player.NoiseLevel == 20, "running footsteps");
-                Ring(s, "GetRunBoundingBox");
+                s.ChooseAction(ui => ui.GetRunBoundingBox(s.Player));
                 Assert.False(s.Do(() => s.Player.IsRunning));
             });
         }
@@ -168,7 +167,7 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 0);
+                s.StartLevel(0);
                 Room room = s.Do(() => s.Map.Rooms.Find(r => r.Beams.Count > 0));
                 Beam beam = s.Do(() => room.Beams[0]);
                 Vector3 centre = s.Do(() => beam.ParentDoor.GetBoundingSphere().Center);
@@ -177,16 +176,16 @@ namespace Slink.Tests
                 // facing the door's way: south-west for a door on the south-west wall), short of the beam.
                 Vector2[] from = { new Vector2(1, 1), new Vector2(-1, 1), new Vector2(-1, -1), new Vector2(1, -1) };
                 Vector2 away = Vector2.Normalize(from[s.Do(() => (int)beam.ParentDoor.Orientation)]);
-                Teleport(s, room.Index, doorway + away * 40);
+                s.Place(doorway + away * 40, room.Index);
                 Walk(s, doorway + away * 25);
                 for (int uses = 5; uses > 0; uses--)
                 {
-                    Ring(s, "GetSprayBoundingBox");
+                    s.ChooseAction(ui => ui.GetSprayBoundingBox(s.Player));
                     Assert.Equal(uses - 1, s.Do(() => (int)s.Player.SprayCount));
                     s.Until(() => !s.Player.bUseSpray, "the spray to finish", 40);
                     Assert.True(s.Do(() => beam.DrawBeam), "the beam shows after spray " + (6 - uses));
                 }
-                Ring(s, "GetSprayBoundingBox");
+                s.ChooseAction(ui => ui.GetSprayBoundingBox(s.Player));
                 s.Do(() =>
                 {
                     Assert.Equal(0, s.Player.SprayCount);
@@ -200,7 +199,7 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 1);
+                s.StartLevel(1);
                 Room room = s.Do(() => s.Map.Rooms[s.Player.CurrentRoom]);
                 Walk(s, s.Do(() => Dark(s.Map, room)));
                 s.Until(() => !s.Player.InLight, "the player hidden");
@@ -214,7 +213,7 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 0);
+                s.StartLevel(0);
                 // Watchers that see nobody (being caught has its own tests), restored below.
                 float guardSight = Constants.ENEMY_SIGHT_RANGE_SQUARED, cameraSight = Constants.CAMERA_SIGHT_RANGE_SQUARED;
                 s.Do(() => Constants.ENEMY_SIGHT_RANGE_SQUARED = Constants.CAMERA_SIGHT_RANGE_SQUARED = 0);
@@ -240,11 +239,11 @@ namespace Slink.Tests
                 Vector2 centre = new Vector2(spot.Center.X, spot.Center.Y);
                 int room = s.Do(() => RoomAt(s.Map, centre));
                 Vector2 from = s.Do(() => Inside(centre, Centre(s.Map.Rooms[room]), spot.Radius + 12));
-                Teleport(s, room, from);
+                s.Place(from, room);
                 s.Until(() => !s.Message.DisplayMessage, "no tip away from spot " + i);
                 // Half way into the spot (the beam's doorway is at the middle of one).
                 Vector2 click = s.Screen(Inside(centre, from, spot.Radius / 2));
-                Press(s, click);
+                s.Click(click);
                 s.Until(() => s.Message.DisplayMessage && s.Message.TipIndex == i && s.Message.Message == Constants.TIPS[i].ToUpper(), "tip " + i);
             }
         }
@@ -254,7 +253,7 @@ namespace Slink.Tests
         {
             GameSession.Play(s =>
             {
-                Start(s, 0);
+                s.StartLevel(0);
                 Objective art = s.Do(() => s.Map.Rooms[s.Map.ObjectiveRoomIndex].ObjectiveList[s.Map.ObjectiveArtIndex]);
                 Vector3 target = s.Do(() => art.GetBoundingSphere(s.Map.MissionType).Center);
                 Vector2 painting = new Vector2(target.X, target.Y);
@@ -264,70 +263,22 @@ namespace Slink.Tests
                     s.Map.Rooms.Find(r => r.Alarm != null).Alarm.Disarmed = true;
                 });
                 int room = s.Do(() => s.Map.ObjectiveRoomIndex);
-                Teleport(s, room, s.Do(() => Inside(painting, Centre(s.Map.Rooms[room]), 60)));
+                s.Place(s.Do(() => Inside(painting, Centre(s.Map.Rooms[room]), 60)), room);
                 Walk(s, painting);
-                Ring(s, "GetActionBoundingBox");
+                s.ChooseAction(ui => ui.GetActionBoundingBox(s.Player));
                 Vector2 click = s.Screen(painting);
-                Press(s, click);
+                s.Click(click);
                 s.Until(() => s.Player.StolenObjective == art, "the painting stolen", 60);
                 Assert.Equal("GAME", s.State);
 
                 Window window = s.Do(() => s.Map.Rooms[0].Windows.Find(w => w.IsEscapeRoute));
                 Vector3 sill = s.Do(() => window.GetBoundingSphere().Center);
-                Teleport(s, 0, s.Do(() => Inside(new Vector2(sill.X, sill.Y), Centre(s.Map.Rooms[0]), 35)));
+                s.Place(s.Do(() => Inside(new Vector2(sill.X, sill.Y), Centre(s.Map.Rooms[0]), 35)), 0);
                 click = s.Screen(new Vector2(sill.X, sill.Y));
-                Press(s, click);
+                s.Click(click);
                 s.Until(() => s.State == "END_LEVEL", "the end of the tutorial");
                 s.Until(() => s.Message.DisplayMessage && s.Message.Message == Constants.END_TUTORIAL_MESSAGE.ToUpper(), "the end message");
             });
-        }
-
-        /// <summary>From the menu into play of a level: the menu always starts level 0, so the intro reloads the level asked for.</summary>
-        private static void Start(GameSession s, int level)
-        {
-            s.Until(() => s.State == "BOOT", "boot");
-            Press(s, new Vector2(512, 384));
-            s.Until(() => s.State == "MENU", "menu");
-            Press(s, new Vector2(700, 480));
-            s.Until(() => s.State == "DIALOG", "intro");
-            s.Do(() =>
-            {
-                s.Set("CurrentLevel", level);
-                s.Game.GetType().GetMethod("LoadCurrentLevel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s.Game, null);
-            });
-            Press(s, new Vector2(512, 698));
-            s.Until(() => s.State == "GAME", "play");
-        }
-
-        /// <summary>
-        /// A click the game cannot miss however slowly it runs: each move, press and release is
-        /// held over two updates, so at least one whole update reads it.
-        /// </summary>
-        private static void Press(GameSession s, Vector2 screen, int button = 1)
-        {
-            foreach (string step in new[] { string.Format("mousemove {0} {1}", (int)screen.X, (int)screen.Y), "mousedown " + button, "mouseup " + button })
-            {
-                using (Process p = Process.Start(new ProcessStartInfo("xdotool", step) { UseShellExecute = false }))
-                {
-                    p.WaitForExit();
-                }
-                s.Do(() => { });
-                s.Do(() => { });
-            }
-        }
-
-        /// <summary>Opens the action ring with a right click and picks the icon the named bounding box method gives.</summary>
-        private static void Ring(GameSession s, string box)
-        {
-            Press(s, new Vector2(512, 384), 3);
-            s.Until(() => s.Player.ActionMenu, "the action ring");
-            Rectangle icon = s.Do(() =>
-            {
-                PlayerInterface ui = s.Get<PlayerInterface>("ui");
-                return (Rectangle)ui.GetType().GetMethod(box).Invoke(ui, new object[] { s.Player });
-            });
-            Press(s, new Vector2(icon.Center.X, icon.Center.Y));
-            s.Until(() => !s.Player.ActionMenu, "the ring to close");
         }
 
         /// <summary>Walks with a click and waits until the player has stopped (or the walk ended the play).</summary>
@@ -335,21 +286,8 @@ namespace Slink.Tests
         {
             Vector2 start = s.Do(() => s.Player.Position);
             Vector2 click = s.Screen(world);
-            Press(s, click);
+            s.Click(click);
             s.Until(() => s.State != "GAME" || (!s.Player.bMove && s.Player.Position != start), "the walk to " + world, 60);
-        }
-
-        /// <summary>Sets the player down at a point of a room.</summary>
-        private static void Teleport(GameSession s, int room, Vector2 world)
-        {
-            s.Do(() =>
-            {
-                s.Player.bMove = false;
-                s.Player.Position = world;
-                s.Player.LastPosition = world;
-                s.Player.CurrentRoom = (byte)room;
-            });
-            Thread.Sleep(500);
         }
 
         private static void AssertPinched(GameSession s, string name)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Minetix.Slink;
@@ -22,6 +23,7 @@ namespace Slink.Tests
     sealed class GameSession : GameComponent
     {
         private readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
+        private readonly ManualResetEventSlim ended = new ManualResetEventSlim();
         public new readonly SlinkGame Game;
 
         private GameSession(SlinkGame game) : base(game)
@@ -63,7 +65,6 @@ namespace Slink.Tests
             GameSession session = null;
             Exception gameFailure = null;
             ManualResetEventSlim started = new ManualResetEventSlim();
-            ManualResetEventSlim ended = new ManualResetEventSlim();
             gameThreadJobs.Add(() =>
             {
                 try
@@ -82,9 +83,10 @@ namespace Slink.Tests
                     gameFailure = e;
                 }
                 started.Set();
-                ended.Set();
+                session?.ended.Set();
             });
             started.Wait();
+            Exception scriptFailure = null;
             try
             {
                 if (gameFailure == null)
@@ -93,18 +95,24 @@ namespace Slink.Tests
                     script(session);
                 }
             }
-            finally
+            catch (Exception e)
             {
-                xdotool("keyup Escape mouseup 1 mouseup 3");
-                if (session != null)
-                {
-                    session.queue.Enqueue(session.Game.Exit);
-                }
-                ended.Wait();
+                scriptFailure = e;
             }
+            xdotool("keyup Escape mouseup 1 mouseup 3");
+            if (session != null)
+            {
+                session.queue.Enqueue(session.Game.Exit);
+                session.ended.Wait();
+            }
+            // A failure of the game itself explains the script's, so it is the one reported.
             if (gameFailure != null)
             {
                 throw new Exception("the game failed", gameFailure);
+            }
+            if (scriptFailure != null)
+            {
+                ExceptionDispatchInfo.Capture(scriptFailure).Throw();
             }
         }
 
@@ -126,7 +134,10 @@ namespace Slink.Tests
             }
         }
 
-        /// <summary>Runs an action on the game's thread between two updates and waits for it.</summary>
+        /// <summary>
+        /// Runs an action on the game's thread between two updates and waits for it; once the
+        /// game has ended (Run returned), nothing runs and the default is returned.
+        /// </summary>
         public T Do<T>(Func<T> action)
         {
             T result = default(T);
@@ -138,7 +149,8 @@ namespace Slink.Tests
                 catch (Exception e) { error = e; }
                 done.Set();
             });
-            Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "the game stopped updating");
+            WaitHandle.WaitAny(new[] { done.WaitHandle, ended.WaitHandle }, TimeSpan.FromSeconds(60));
+            Assert.True(done.IsSet || ended.IsSet, "the game stopped updating");
             if (error != null)
             {
                 throw new Exception("action on the game thread failed", error);

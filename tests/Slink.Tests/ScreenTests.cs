@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Xml;
@@ -39,7 +38,7 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 ToMenu(s);
-                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Click(s.Do(() => s.Get<MenuScreen>("menu").GetStartBoundingBox()));
                 s.Until(() => s.State == "DIALOG", "the intro");
                 s.Do(() =>
                 {
@@ -52,7 +51,7 @@ namespace Slink.Tests
                     Assert.Equal("TIP: " + hint, s.Get<string>("Hint", intro));
                     Assert.Equal(Constants.GameModes.TUTORIAL, s.Get<Constants.GameModes>("CurrentMode"));
                 });
-                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Click(s.Do(() => s.Get<IntroScreen>("intro").GetBoundingBox()));
                 s.Until(() => s.State == "GAME", "play");
             });
         }
@@ -63,7 +62,7 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 ToMenu(s);
-                ClickOn(s, () => s.Get<MenuScreen>("menu").GetQuitBoundingBox());
+                s.Click(s.Do(() => s.Get<MenuScreen>("menu").GetQuitBoundingBox()));
                 s.Until(() => s.State == "DEMO_SPLASH", "the demo splash");
                 ManualResetEventSlim exiting = new ManualResetEventSlim();
                 s.Do(() => s.Game.Exiting += (sender, e) => exiting.Set());
@@ -78,7 +77,7 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 s.StartLevel(0);
-                ClickOn(s, () => Ui(s).GetJoystickBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetJoystickBoundingBox()));
                 s.Until(() => s.State == "PAUSE", "pause");
                 DateTime held = s.Do(() => s.Get<GameTimer>("gameTimer").Time);
                 Color[] pixels = Grab(s, new Rectangle(262, 209, 500, 350));
@@ -87,7 +86,7 @@ namespace Slink.Tests
                 Thread.Sleep(3000);
                 Assert.Equal(held, s.Do(() => s.Get<GameTimer>("gameTimer").Time));
                 Assert.Equal("PAUSE", s.State);
-                ClickOn(s, () => Ui(s).GetJoystickBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetJoystickBoundingBox()));
                 s.Until(() => s.State == "GAME", "play again");
                 s.Until(() => s.Get<GameTimer>("gameTimer").Time < held, "the timer to run on", 10);
             });
@@ -96,36 +95,32 @@ namespace Slink.Tests
         [Fact]
         public void SettingsPanelStepsVolumesTogglesFullscreenAndIsSavedForTheNextStart()
         {
-            string written = null;
             GameSession.Play(s =>
             {
                 s.StartLevel(0);
-                ClickOn(s, () => Ui(s).GetSettingsBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetSettingsBoundingBox()));
                 s.Until(() => s.State == "SETTINGS", "the settings panel");
                 SettingsScreen settings = s.Get<SettingsScreen>("settings");
                 // Volumes at the ends of their range: a step past an end stays there, a step back moves 5.
                 s.Do(() => { settings.MusicValue = 1f; settings.MusicDisplay = 100; settings.SoundValue = 0f; settings.SoundDisplay = 0; });
-                ClickOn(s, () => settings.GetMusicUpBoundingBox());
-                ClickOn(s, () => settings.GetMusicDownBoundingBox());
-                ClickOn(s, () => settings.GetSoundDownBoundingBox());
-                ClickOn(s, () => settings.GetSoundUpBoundingBox());
+                s.Click(s.Do(() => settings.GetMusicUpBoundingBox()));
+                s.Click(s.Do(() => settings.GetMusicDownBoundingBox()));
+                s.Click(s.Do(() => settings.GetSoundDownBoundingBox()));
+                s.Click(s.Do(() => settings.GetSoundUpBoundingBox()));
                 s.Until(() => settings.MusicDisplay == 95 && settings.SoundDisplay == 5, "music 95 and sound 5");
                 Assert.Equal(0.95f, settings.MusicValue);
                 Assert.Equal(0.05f, settings.SoundValue);
-                ClickOn(s, () => settings.GetFullscreenBoundingBox());
+                s.Click(s.Do(() => settings.GetFullscreenBoundingBox()));
                 s.Until(() => settings.IsFullScreen && SlinkGame.IsFullScreen, "fullscreen on");
-                ClickOn(s, () => settings.GetFullscreenBoundingBox());
+                s.Click(s.Do(() => settings.GetFullscreenBoundingBox()));
                 s.Until(() => !settings.IsFullScreen && !SlinkGame.IsFullScreen, "fullscreen off");
-                ClickOn(s, () => Ui(s).GetSettingsBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetSettingsBoundingBox()));
                 s.Until(() => s.State == "GAME", "play after closing the panel");
-                written = File.ReadAllText(SettingsFile);
-                Assert.Equal("<SETTINGS><MUSIC>0.95</MUSIC><SOUND>0.05</SOUND><FULLSCREEN>False</FULLSCREEN></SETTINGS>", written);
+                Assert.Equal("<SETTINGS><MUSIC>0.95</MUSIC><SOUND>0.05</SOUND><FULLSCREEN>False</FULLSCREEN></SETTINGS>", File.ReadAllText(SettingsFile));
             });
-            // Play resets settings.dat before the game starts, so the next start's read is run again on the file written above.
+            // The next start reads the file written above.
             GameSession.Play(s =>
             {
-                File.WriteAllText(SettingsFile, written);
-                s.Call("LoadGameSettings");
                 s.Do(() =>
                 {
                     SettingsScreen settings = s.Get<SettingsScreen>("settings");
@@ -135,7 +130,7 @@ namespace Slink.Tests
                     Assert.Equal(0.95f, Volumes(s)["Music"]);
                     Assert.Equal(0.05f, Volumes(s)["Game"]);
                 });
-            });
+            }, keepData: true);
         }
 
         [Fact]
@@ -145,30 +140,30 @@ namespace Slink.Tests
             {
                 s.StartLevel(0);
                 LoadScreen load = s.Get<LoadScreen>("load");
-                ClickOn(s, () => Ui(s).GetLoadBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetLoadBoundingBox()));
                 s.Until(() => s.State == "SAVE" && load.DataLoaded, "the save slot");
                 Assert.Equal("- EMPTY -", s.Do(() => s.Get<string>("SaveData", load).Trim()));
-                ClickOn(s, () => Ui(s).GetLoadBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetLoadBoundingBox()));
                 s.Until(() => s.State == "GAME", "play after closing the slot");
 
                 // Level 0 is won: its end screen's click reaches chapter 1.
                 s.Do(() => s.Set("CurrentState", Constants.GameStates.END_LEVEL));
-                ClickAt(s, 512, 384);
+                s.Click(512, 384);
                 s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(1), "chapter 1's intro");
                 // Back to the menu and into level 0 again.
                 s.Do(() => s.Set("CurrentState", Constants.GameStates.MENU));
                 s.Until(() => s.State == "MENU", "menu");
-                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Click(s.Do(() => s.Get<MenuScreen>("menu").GetStartBoundingBox()));
                 s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(0), "level 0's intro");
-                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Click(s.Do(() => s.Get<IntroScreen>("intro").GetBoundingBox()));
                 s.Until(() => s.State == "GAME", "play");
 
-                ClickOn(s, () => Ui(s).GetLoadBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetLoadBoundingBox()));
                 s.Until(() => s.State == "SAVE" && load.DataLoaded, "the save slot");
                 string[] slot = s.Do(() => s.Get<string>("SaveData", load)).Split("\r\n");
                 Assert.Equal("CHAPTER 1", slot[0]);
                 Assert.True((DateTime.Now - DateTime.Parse(slot[1].Substring(3))).TotalMinutes < 5, "the slot's date " + slot[1]);
-                ClickOn(s, () => load.GetLoadBoundingBox());
+                s.Click(s.Do(() => load.GetLoadBoundingBox()));
                 s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(1), "chapter 1's intro");
                 Assert.Equal(1, s.Do(() => s.Get<int>("CurrentLevel")));
             });
@@ -181,13 +176,13 @@ namespace Slink.Tests
             {
                 s.StartLevel(0);
                 QuitScreen quit = s.Get<QuitScreen>("quit");
-                ClickOn(s, () => Ui(s).GetAbortBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetAbortBoundingBox()));
                 s.Until(() => s.State == "EXIT", "the quit screen");
-                ClickOn(s, () => quit.GetNoBoundingBox());
+                s.Click(s.Do(() => quit.GetNoBoundingBox()));
                 s.Until(() => s.State == "GAME", "play");
-                PressKey(s, "Escape");
+                s.Key("Escape");
                 s.Until(() => s.State == "EXIT", "the quit screen on Escape");
-                ClickOn(s, () => quit.GetYesBoundingBox());
+                s.Click(s.Do(() => quit.GetYesBoundingBox()));
                 s.Until(() => s.State == "DEMO_SPLASH", "the demo splash");
             });
         }
@@ -199,13 +194,13 @@ namespace Slink.Tests
             {
                 ToMenu(s);
                 WaitMusic(s, "menu");
-                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Click(s.Do(() => s.Get<MenuScreen>("menu").GetStartBoundingBox()));
                 s.Until(() => s.State == "DIALOG", "the intro");
                 Assert.True(s.Do(() => Playing(s).ContainsKey("select")), "the menu click played no select");
                 WaitMusic(s, "endlevel");
                 Assert.False(s.Do(() => s.Sound.IsPlaying("menu")), "menu music plays on the intro");
 
-                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Click(s.Do(() => s.Get<IntroScreen>("intro").GetBoundingBox()));
                 s.Until(() => s.State == "GAME", "play");
                 WaitMusic(s, "game");
                 Assert.False(s.Do(() => s.Sound.IsPlaying("endlevel")), "intro music plays in the game");
@@ -214,9 +209,9 @@ namespace Slink.Tests
                 s.Do(() => { s.Set("CurrentLevel", 1); s.Set("CurrentState", Constants.GameStates.END_LEVEL); });
                 WaitMusic(s, "endlevel");
                 Assert.False(s.Do(() => s.Sound.IsPlaying("game")), "game music plays on the end screen");
-                ClickAt(s, 512, 384);
+                s.Click(512, 384);
                 s.Until(() => s.State == "DIALOG", "level 2's intro");
-                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Click(s.Do(() => s.Get<IntroScreen>("intro").GetBoundingBox()));
                 s.Until(() => s.State == "GAME", "play");
                 WaitMusic(s, "game2");
 
@@ -224,7 +219,7 @@ namespace Slink.Tests
                 WaitMusic(s, "endlevel");
                 Assert.False(s.Do(() => s.Sound.IsPlaying("game2")), "game music plays on the lose screen");
                 Thread.Sleep(5000);
-                ClickAt(s, 512, 384);
+                s.Click(512, 384);
                 s.Until(() => s.State == "MENU", "the menu");
                 WaitMusic(s, "menu");
                 Assert.False(s.Do(() => s.Sound.IsPlaying("endlevel")), "end music plays on the menu");
@@ -239,11 +234,11 @@ namespace Slink.Tests
                 s.StartLevel(0);
                 HoldMusic(s, "game");
                 SoundEffectInstance music = s.Do(() => Playing(s)["game"]);
-                ClickOn(s, () => Ui(s).GetSettingsBoundingBox());
+                s.Click(s.Do(() => s.Ui.GetSettingsBoundingBox()));
                 s.Until(() => s.State == "SETTINGS", "the settings panel");
                 SettingsScreen settings = s.Get<SettingsScreen>("settings");
-                ClickOn(s, () => settings.GetMusicUpBoundingBox());
-                ClickOn(s, () => settings.GetSoundDownBoundingBox());
+                s.Click(s.Do(() => settings.GetMusicUpBoundingBox()));
+                s.Click(s.Do(() => settings.GetSoundDownBoundingBox()));
                 s.Until(() => music.Volume == 0.55f, "the playing music at 0.55");
                 Assert.Same(music, s.Do(() => Playing(s)["game"]));
                 Assert.Equal(0.45f, s.Do(() => Volumes(s)["Game"]));
@@ -257,15 +252,15 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 ToMenu(s);
-                ClickOn(s, () => s.Get<MenuScreen>("menu").GetStartBoundingBox());
+                s.Click(s.Do(() => s.Get<MenuScreen>("menu").GetStartBoundingBox()));
                 s.Until(() => s.State == "DIALOG", "the intro");
                 s.Do(() => { s.Set("CurrentLevel", 2); s.Set("CurrentState", Constants.GameStates.LOAD); });
                 s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(2), "level 2's intro");
-                ClickOn(s, () => s.Get<IntroScreen>("intro").GetBoundingBox());
+                s.Click(s.Do(() => s.Get<IntroScreen>("intro").GetBoundingBox()));
                 s.Until(() => s.State == "GAME", "play");
                 // Level 2 is won: the end screen's click goes past the last level.
                 s.Do(() => s.Set("CurrentState", Constants.GameStates.END_LEVEL));
-                ClickAt(s, 512, 384);
+                s.Click(512, 384);
                 s.Until(() => s.State == "DEMO_SPLASH", "the demo splash");
                 Assert.Equal(3, s.Do(() => s.Get<int>("CurrentLevel")));
             });
@@ -277,47 +272,6 @@ namespace Slink.Tests
         {
             s.Click(512, 384);
             s.Until(() => s.State == "MENU", "the menu");
-        }
-
-
-        private static PlayerInterface Ui(GameSession s)
-        {
-            return s.Get<PlayerInterface>("ui");
-        }
-
-        /// <summary>Clicks the middle of a box the game reports.</summary>
-        private static void ClickOn(GameSession s, Func<Rectangle> box)
-        {
-            Rectangle r = s.Do(box);
-            ClickAt(s, r.Center.X, r.Center.Y);
-        }
-
-        /// <summary>
-        /// Holds the button down until the game has read it in a frame, then releases it: in play
-        /// a frame can take longer than GameSession.Click's hold when the machine is busy.
-        /// </summary>
-        private static void ClickAt(GameSession s, int x, int y)
-        {
-            Input(s, string.Format("mousemove {0} {1} mousedown 1", x, y), "mouseup 1");
-        }
-
-        private static void PressKey(GameSession s, string key)
-        {
-            Input(s, "keydown " + key, "keyup " + key);
-        }
-
-        private static void Input(GameSession s, string down, string up)
-        {
-            foreach (string args in new[] { down, up })
-            {
-                using (Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
-                {
-                    p.WaitForExit();
-                }
-                Thread.Sleep(100);
-                s.Do(() => { });
-                s.Do(() => { });
-            }
         }
 
         /// <summary>The upper-cased name of a level in Data/levels.dat, as the intro shows it.</summary>
