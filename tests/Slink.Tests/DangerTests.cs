@@ -100,10 +100,9 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 s.StartLevel(0);
-                Room room = s.Do(() => s.Map.Rooms.Find(r => r.Beams.Count > 0));
-                Beam beam = s.Do(() => room.Beams[0]);
-                Vector3 centre = s.Do(() => beam.ParentDoor.GetBoundingSphere().Center);
-                Vector2 doorway = new Vector2(centre.X, centre.Y);
+                Room room;
+                Beam beam;
+                Vector2 doorway = BeamDoorway(s, out room, out beam);
                 s.Place(Inside(doorway, s.Do(() => Centre(room)), 20), room.Index);
                 // The beam bobs up and down the doorway (one step an update); step in while it is low.
                 s.Until(() => Vector2.Distance(beam.Position, doorway) < 12, "the beam to come down", 90);
@@ -168,10 +167,9 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 s.StartLevel(0);
-                Room room = s.Do(() => s.Map.Rooms.Find(r => r.Beams.Count > 0));
-                Beam beam = s.Do(() => room.Beams[0]);
-                Vector3 centre = s.Do(() => beam.ParentDoor.GetBoundingSphere().Center);
-                Vector2 doorway = new Vector2(centre.X, centre.Y);
+                Room room;
+                Beam beam;
+                Vector2 doorway = BeamDoorway(s, out room, out beam);
                 // A step toward the doorway turns the player to face it (the spray only works
                 // facing the door's way: south-west for a door on the south-west wall), short of the beam.
                 Vector2[] from = { new Vector2(1, 1), new Vector2(-1, 1), new Vector2(-1, -1), new Vector2(1, -1) };
@@ -288,6 +286,17 @@ namespace Slink.Tests
             Vector2 click = s.Screen(world);
             s.Click(click);
             s.Until(() => s.State != "GAME" || (!s.Player.bMove && s.Player.Position != start), "the walk to " + world, 60);
+        }
+
+        /// <summary>The middle of the first doorway that a beam guards, with its room and beam.</summary>
+        private static Vector2 BeamDoorway(GameSession s, out Room room, out Beam beam)
+        {
+            Room beamRoom = s.Do(() => s.Map.Rooms.Find(r => r.Beams.Count > 0));
+            beam = s.Do(() => beamRoom.Beams[0]);
+            room = beamRoom;
+            Beam doorBeam = beam;
+            Vector3 centre = s.Do(() => doorBeam.ParentDoor.GetBoundingSphere().Center);
+            return new Vector2(centre.X, centre.Y);
         }
 
         private static void AssertPinched(GameSession s, string name)
