@@ -125,10 +125,14 @@ namespace Slink.Tests
             File.Delete(Path.Combine(data, "saves.dat"));
         }
 
+        /// <summary>
+        /// Runs the actions queued before this update only: one queued while they run waits for
+        /// the next update, so that two calls of Do in a row always span a frame.
+        /// </summary>
         public override void Update(GameTime gameTime)
         {
             Action action;
-            while (queue.TryDequeue(out action))
+            for (int waiting = queue.Count; waiting > 0 && queue.TryDequeue(out action); waiting--)
             {
                 action();
             }
@@ -317,6 +321,46 @@ namespace Slink.Tests
             Click(512, 384, 3);
             Until(() => Player.ActionMenu, "the action ring");
             Click(Do(() => icon(Ui)));
+        }
+
+        /// <summary>
+        /// The pixels of an area of the next frame drawn, after an optional change made on the
+        /// game's thread just before that frame.
+        /// </summary>
+        public Color[] Grab(Rectangle area, Action before = null)
+        {
+            FrameGrab grab = Do(() =>
+            {
+                before?.Invoke();
+                FrameGrab g = new FrameGrab(Game, area);
+                Game.Components.Add(g);
+                return g;
+            });
+            Assert.True(grab.Done.Wait(TimeSpan.FromSeconds(10)), "no frame drawn");
+            Do(() => Game.Components.Remove(grab));
+            return grab.Pixels;
+        }
+
+        private sealed class FrameGrab : DrawableGameComponent
+        {
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            public Color[] Pixels;
+            private readonly Rectangle area;
+
+            public FrameGrab(Game game, Rectangle area) : base(game)
+            {
+                this.area = area;
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
+                if (!Done.IsSet)
+                {
+                    Pixels = new Color[area.Width * area.Height];
+                    GraphicsDevice.GetBackBufferData(area, Pixels, 0, Pixels.Length);
+                    Done.Set();
+                }
+            }
         }
 
         private static void xdotool(string args)

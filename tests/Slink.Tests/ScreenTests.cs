@@ -80,7 +80,7 @@ namespace Slink.Tests
                 s.Click(s.Do(() => s.Ui.GetJoystickBoundingBox()));
                 s.Until(() => s.State == "PAUSE", "pause");
                 DateTime held = s.Do(() => s.Get<GameTimer>("gameTimer").Time);
-                Color[] pixels = Grab(s, new Rectangle(262, 209, 500, 350));
+                Color[] pixels = s.Grab(new Rectangle(262, 209, 500, 350));
                 Assert.True(Array.FindAll(pixels, c => c == new Color(128, 128, 128)).Length > 100000, "the controls are not shown");
                 Assert.True(Array.FindAll(pixels, c => c.R > 200 && c.G < 120 && c.B < 60).Length > 50, "PAUSED is not shown");
                 Thread.Sleep(3000);
@@ -314,42 +314,6 @@ namespace Slink.Tests
                 track.Play();
                 Playing(s)[cue] = track;
             });
-        }
-
-        /// <summary>The pixels of an area of the next frame, read when the game has drawn it.</summary>
-        private static Color[] Grab(GameSession s, Rectangle area)
-        {
-            FrameGrab grab = s.Do(() =>
-            {
-                FrameGrab g = new FrameGrab(s.Game, area);
-                s.Game.Components.Add(g);
-                return g;
-            });
-            Assert.True(grab.Done.Wait(TimeSpan.FromSeconds(10)), "no frame drawn");
-            s.Do(() => s.Game.Components.Remove(grab));
-            return grab.Pixels;
-        }
-
-        private sealed class FrameGrab : DrawableGameComponent
-        {
-            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
-            public Color[] Pixels;
-            private readonly Rectangle area;
-
-            public FrameGrab(Game game, Rectangle area) : base(game)
-            {
-                this.area = area;
-            }
-
-            public override void Draw(GameTime gameTime)
-            {
-                if (!Done.IsSet)
-                {
-                    Pixels = new Color[area.Width * area.Height];
-                    GraphicsDevice.GetBackBufferData(area, Pixels, 0, Pixels.Length);
-                    Done.Set();
-                }
-            }
         }
     }
 }
