@@ -315,6 +315,14 @@ namespace Slink.Tests
             });
         }
 
+        /// <summary>Sets the player down in a room, on its floor, the given distance from a point towards the room's middle.</summary>
+        public void PlaceNear(Vector2 point, float distance, int room)
+        {
+            Vector2 middle = Do(() => Get<Vector2>("Midpoint", Map.Rooms[room]));
+            Place(point + Vector2.Normalize(middle - point) * distance, room);
+            Do(() => Player.CurrentLevel = Map.Rooms[room].Level);
+        }
+
         /// <summary>A right click on the player opens the action ring; a click on an icon chooses.</summary>
         public void ChooseAction(Func<PlayerInterface, Rectangle> icon)
         {

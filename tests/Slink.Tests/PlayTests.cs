@@ -69,11 +69,11 @@ namespace Slink.Tests
                 Vector2 doorCenter = Center(door.GetBoundingSphere());
 
                 // Out of range a click on the door leaves it shut.
-                StandNear(s, room, doorCenter, 80);
+                s.PlaceNear(doorCenter, 80, room);
                 ClickWorld(s, doorCenter);
                 Assert.False(s.Do(() => door.IsOpen || sister.IsOpen), "a door opened out of range");
 
-                StandNear(s, room, doorCenter, 30);
+                s.PlaceNear(doorCenter, 30, room);
                 ClickWorld(s, doorCenter);
                 s.Until(() => door.IsOpen && sister.IsOpen, "the door and its sister to open");
                 ClickWorld(s, doorCenter);
@@ -85,13 +85,13 @@ namespace Slink.Tests
                 doorCenter = Center(door.GetBoundingSphere());
 
                 // The lock pick armed but out of range: nothing starts.
-                StandNear(s, room, doorCenter, 80);
+                s.PlaceNear(doorCenter, 80, room);
                 s.ChooseAction(ui => ui.GetLockPickBoundingBox(s.Player));
                 s.Until(() => s.Get<bool>("awaitingTarget"), "the lock pick to be armed");
                 ClickWorld(s, doorCenter);
                 Assert.False(s.Do(() => s.Player.bInAction || door.Unlocked), "a lock was picked out of range");
 
-                StandNear(s, room, doorCenter, 30);
+                s.PlaceNear(doorCenter, 30, room);
                 DateTime picking = DateTime.Now;
                 ClickWorld(s, doorCenter);
                 Assert.True(s.Do(() => s.Player.bInAction && !door.Unlocked && !sister.Unlocked), "the lock pick did not start");
@@ -117,13 +117,13 @@ namespace Slink.Tests
                 Assert.NotEqual(floor, stairs.DestinationLevel);
 
                 // Out of range the stairs are not taken.
-                StandNear(s, room, stairsCenter, 80);
+                s.PlaceNear(stairsCenter, 80, room);
                 ClickWorld(s, stairsCenter);
                 Assert.False(s.Do(() => timer.Enabled || s.Player.CurrentLevel != floor), "the stairs were taken out of range");
 
                 // In range the click starts the timer and the player goes up when it fires; a
                 // longer interval lets the test see him wait for it.
-                StandNear(s, room, stairsCenter, 30);
+                s.PlaceNear(stairsCenter, 30, room);
                 s.Do(() => timer.Interval = 3000);
                 ClickWorld(s, stairsCenter);
                 Assert.True(s.Do(() => timer.Enabled && s.Player.CurrentLevel == floor), "the stairs did not wait for the action timer");
@@ -147,13 +147,13 @@ namespace Slink.Tests
                 Window exit = s.Do(() => s.Map.Rooms[exitRoom].Windows.Find(w => w.IsEscapeRoute));
 
                 // The escape window does nothing without the painting.
-                StandNear(s, exitRoom, Center(exit.GetBoundingSphere()), 30);
+                s.PlaceNear(Center(exit.GetBoundingSphere()), 30, exitRoom);
                 ClickWorld(s, Center(exit.GetBoundingSphere()));
                 Assert.Equal("GAME", s.State);
 
                 int alarmRoom = s.Do(() => s.Map.Rooms.FindIndex(r => r.Alarm != null));
                 AlarmSystem alarm = s.Do(() => s.Map.Rooms[alarmRoom].Alarm);
-                StandNear(s, alarmRoom, Center(alarm.GetBoundingSphere()), 30);
+                s.PlaceNear(Center(alarm.GetBoundingSphere()), 30, alarmRoom);
                 s.ChooseAction(ui => ui.GetDisarmBoundingBox(s.Player));
                 ClickWorld(s, Center(alarm.GetBoundingSphere()));
                 s.Until(() => alarm.Disarmed, "the alarm to be disarmed", Constants.DISARM + 20);
@@ -164,13 +164,13 @@ namespace Slink.Tests
                 Vector2 artCenter = Center(art.GetBoundingSphere(Constants.MissionTypes.THEFT));
                 // The target may hang where a guard patrols or a camera sweeps: they are sent off.
                 s.Do(() => { s.Map.Rooms[artRoom].Guards.Clear(); s.Map.Rooms[artRoom].Cameras.Clear(); });
-                StandNear(s, artRoom, artCenter, 30);
+                s.PlaceNear(artCenter, 30, artRoom);
                 s.ChooseAction(ui => ui.GetActionBoundingBox(s.Player));
                 ClickWorld(s, artCenter);
                 s.Until(() => s.Player.StolenObjective == art || s.State != "GAME", "the painting to be stolen", Constants.STEAL + 20);
                 Assert.True(s.State == "GAME", s.Message.Message + " room " + artRoom);
 
-                StandNear(s, exitRoom, Center(exit.GetBoundingSphere()), 30);
+                s.PlaceNear(Center(exit.GetBoundingSphere()), 30, exitRoom);
                 ClickWorld(s, Center(exit.GetBoundingSphere()));
                 s.Until(() => s.State == "END_LEVEL" && s.Message.DisplayMessage && s.Message.Message.ToUpper() == Constants.END_OBJECTIVE_MESSAGE.ToUpper(),
                     "the end of the level with the objective message");
@@ -198,7 +198,7 @@ namespace Slink.Tests
                 Vector2 near = Toward(doorCenter, Middle(s, next), 60);
 
                 // He walks up to the door and stands still: listening starts by itself.
-                StandNear(s, room, doorCenter, 70);
+                s.PlaceNear(doorCenter, 70, room);
                 ClickWorld(s, Toward(doorCenter, Middle(s, s.Map.Rooms[room]), 30));
                 s.Until(() => s.Player.IsListening, "the player to listen");
                 Assert.False(s.Do(() => door.IsOpen), "the door is open");
@@ -219,7 +219,7 @@ namespace Slink.Tests
                 Assert.Equal(Constants.MissionTypes.NON_THEFT, s.Do(() => s.Map.MissionType));
                 int exitRoom = s.Do(() => s.Map.Rooms.FindIndex(r => r.Windows.Exists(w => w.IsEscapeRoute)));
                 Window exit = s.Do(() => s.Map.Rooms[exitRoom].Windows.Find(w => w.IsEscapeRoute));
-                StandNear(s, exitRoom, Center(exit.GetBoundingSphere()), 30);
+                s.PlaceNear(Center(exit.GetBoundingSphere()), 30, exitRoom);
                 ClickWorld(s, Center(exit.GetBoundingSphere()));
                 s.Until(() => s.State == "END_LEVEL" && s.Message.DisplayMessage && s.Message.Message.ToUpper() == Constants.END_TASK_MESSAGE.ToUpper(),
                     "the end of the level with the task message");
@@ -244,13 +244,6 @@ namespace Slink.Tests
         {
             return s.Do(() => s.Map.Rooms.FindIndex(r => r.Doors.Exists(d =>
                 d.Type == Constants.DoorTypes.CLOSED_DOOR && d.Unlocked == unlocked && s.Map.GetSisterDoor(d) != null)));
-        }
-
-        /// <summary>Sets the player down in the room (and on its floor), the given distance from a point towards the room's middle.</summary>
-        private static void StandNear(GameSession s, int room, Vector2 point, float distance)
-        {
-            s.Place(Toward(point, Middle(s, s.Do(() => s.Map.Rooms[room])), distance), room);
-            s.Do(() => s.Player.CurrentLevel = s.Map.Rooms[room].Level);
         }
 
         private static void ClickWorld(GameSession s, Vector2 world)

@@ -103,7 +103,7 @@ namespace Slink.Tests
                     BoundingSphere sphere = s.Map.Rooms[room].Windows.First(w => w.IsEscapeRoute).GetBoundingSphere();
                     return new Vector2(sphere.Center.X, sphere.Center.Y);
                 });
-                s.StandBy(window, 30, room);
+                s.PlaceNear(window, 30, room);
                 s.Click(s.Screen(window));
                 s.Until(() => s.State == "LOSE_GAME", "the loss");
                 Assert.Equal(Constants.OBJECTIVE_FAIL_MESSAGE.ToUpper(), s.Do(() => s.Message.Message));
@@ -164,16 +164,9 @@ namespace Slink.Tests
                 BoundingSphere sphere = s.Map.Rooms[room].ObjectiveList.First(o => o.IsObjective == target).GetBoundingSphere(s.Map.MissionType);
                 return new Vector2(sphere.Center.X, sphere.Center.Y);
             });
-            s.StandBy(painting, 35, room);
+            s.PlaceNear(painting, 35, room);
             s.ChooseAction(ui => ui.GetActionBoundingBox(s.Player));
             s.Click(s.Screen(painting));
-        }
-
-        /// <summary>Places the player the given distance from a thing on a wall, towards the middle of its room.</summary>
-        public static void StandBy(this GameSession s, Vector2 thing, float distance, int room)
-        {
-            Vector2 inward = Vector2.Normalize(s.Do(() => s.Get<Vector2>("Midpoint", s.Map.Rooms[room])) - thing);
-            s.Place(thing + inward * distance, room);
         }
 
         /// <summary>Stands the lit player under the first camera of the map, which is the tutorial's NE hallway camera.</summary>
