@@ -227,8 +227,9 @@ namespace Minetix.Slink
 
                 if (createParticle)
                 {
-                    // CreateParticle may pick a different dead slot than i; it searches from
-                    // lastParticleIndex, not from i.
+                    // Slot i is dead here, so CreateParticle, searching from lastParticleIndex,
+                    // reuses slot i itself.
+                    lastParticleIndex = i;
                     particles[i] = CreateParticle();
                     particlesEmittedThisFrame++;
                     numberOfActiveParticles++;

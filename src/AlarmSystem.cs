@@ -127,9 +127,8 @@ namespace Minetix.Slink
             }
             else if (this.Orientation.Equals(Constants.Orientation.NE))
             {
-                // NE sprites are drawn from their centre, so the sphere centre stays at Position's
-                // height.
-                Vector3 center = new Vector3(Position.X + Texture.Width / 2f, Position.Y, 0);
+                // NE sprites are drawn from their centre, so the sphere centre is Position.
+                Vector3 center = new Vector3(Position.X, Position.Y, 0);
                 boundingSphere = new BoundingSphere(center, Texture.Height / 2f);
             }
 

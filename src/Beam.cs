@@ -131,8 +131,10 @@ namespace Minetix.Slink
         {
             this.bDrawBeam = true;
 
-            // One shot: fires once after SHOW_BEAM_DURATION ms. Calling again replaces the
-            // reference to the previous timer.
+            // One shot: fires once after SHOW_BEAM_DURATION ms. Calling again cancels the previous
+            // timer, so the beam shows for the full time from the last call.
+            if (drawTimer != null)
+                drawTimer.Dispose();
             drawTimer = new System.Threading.Timer(TurnOffBeam, null, Constants.SHOW_BEAM_DURATION, Timeout.Infinite);
         }
     }

@@ -34,9 +34,8 @@ namespace Minetix.Slink
                                   BlendState.NonPremultiplied,
                                   null, null, null, null);
             }
-            // Caption is centred by the width of "SLINK", not by its own text, so it sits right of
-            // centre.
-            SpriteBatch.DrawString(Font, "END OF DEMO SCREEN", new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (Font.MeasureString("SLINK").X / 2.0f), Constants.FIXED_DRAWING_HEIGHT - 60.0f), Color.White);
+            // Caption is centred by its own width.
+            SpriteBatch.DrawString(Font, "END OF DEMO SCREEN", new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (Font.MeasureString("END OF DEMO SCREEN").X / 2.0f), Constants.FIXED_DRAWING_HEIGHT - 60.0f), Color.White);
             // Logo is centred on the fixed drawing area, using its own width and height.
             SpriteBatch.Draw(Logo, new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (Logo.Width / 2.0f), (Constants.FIXED_DRAWING_HEIGHT / 2.0f) - (Logo.Height / 2.0f)), null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
             SpriteBatch.End();

@@ -293,9 +293,6 @@ namespace Minetix.Slink
 
             Vector2 alignFont = Font.MeasureString(message);
             text.Position = new Vector2(pos.X - alignFont.X / 2.0f, pos.Y - alignFont.Y / 2.0f);
-            // Text draws before the backing panel's batch, so the panel is drawn after the words.
-            text.Draw(message, Color.Gold);
-
             if (SlinkGame.IsFullScreen == true)
             {
                 SpriteBatch.Begin(SpriteSortMode.Deferred,
@@ -319,6 +316,9 @@ namespace Minetix.Slink
                              1.0f,
                              SpriteEffects.None, 0.0f);
             SpriteBatch.End();
+
+            // Text draws after the backing panel's batch, so the words sit on the panel.
+            text.Draw(message, Color.Gold);
         }
 
         /// <summary>

@@ -35,6 +35,11 @@ namespace Minetix.Slink
                         // The catch below swallows the exception if a large step would go below
                         // DateTime.MinValue.
                         Time = Time.AddSeconds(-secsPassed);
+                        // A step longer than the time left stops at the 1:00:00 floor.
+                        if (Time.Hour < 1)
+                        {
+                            Time = new DateTime(1, 1, 1, 1, 0, 0);
+                        }
 
                         // Only a negative step of exactly -59 also subtracts a minute; every other
                         // value just adjusts seconds.

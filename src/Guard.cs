@@ -263,17 +263,16 @@ namespace Minetix.Slink
             viewRay = new Ray(new Vector3(this.position, 0.0f),
                 Vector3.Normalize(dirVec));
 
-            // Only the first wall sphere the ray hits within range shortens the beam, in list
-            // order rather than nearest first. The beam never drops below 15% of full range, e.g.
-            // a hit at 10 units on a 125 range gives 125 * 0.15 = 18.75.
+            // Each wall sphere the ray hits nearer than the beam's end shortens the beam, so the
+            // nearest wall is kept. The beam never drops below 15% of full range, e.g. a hit at 10
+            // units on a 125 range gives 125 * 0.15 = 18.75.
             for (int i = 0; i < currentRoom.RoomBoundingSpheres.Count; i++)
             {
                 wallIntersect = viewRay.Intersects(currentRoom.RoomBoundingSpheres[i]);
-                if (wallIntersect < FLASHLIGHT_RANGE && wallIntersect != null)
+                if (wallIntersect < flashlight.Range && wallIntersect != null)
                 {
                     flashlight.Range = FLASHLIGHT_RANGE * MathHelper.Clamp((
                         (float)wallIntersect.Value / FLASHLIGHT_RANGE), 0.15f, 1.0f);
-                    break;
                 }
             }
 

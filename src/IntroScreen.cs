@@ -67,13 +67,11 @@ namespace Minetix.Slink
         {
             this.Intro = sIntro;
             this.Title = sTitle;
-            // The tip is centred using sHint's width without the "TIP: " prefix, so the drawn line
-            // sits slightly right of centre.
+            // The tip, with its "TIP: " prefix, and the upper-cased title are centred by the
+            // widths of the lines as drawn.
             this.Hint = "TIP: " + sHint;
-            // Centred using the original title; ToUpper can widen it, so centring uses the
-            // mixed-case width.
-            this.titleText.Position = new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (TitleFont.MeasureString(sTitle).X / 2.0f), 20.0f);
-            this.hint.Position = new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (Font.MeasureString(sHint).X / 2.0f), Constants.FIXED_DRAWING_HEIGHT - 200);
+            this.titleText.Position = new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (TitleFont.MeasureString(this.Title).X / 2.0f), 20.0f);
+            this.hint.Position = new Vector2((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (Font.MeasureString(this.Hint).X / 2.0f), Constants.FIXED_DRAWING_HEIGHT - 200);
         }
 
         public void Draw()

@@ -16,7 +16,7 @@ namespace Minetix.Slink
     class LoadScreen
     {
         /// <summary>
-        /// In the Data folder beside the program; saving throws if the folder does not exist, while
+        /// In the Data folder beside the program; saving makes the folder if it does not exist, and
         /// loading failures are caught and treated as an empty slot.
         /// </summary>
         static readonly string FILENAME = Path.Combine(AppContext.BaseDirectory, "Data", "saves.dat");
@@ -104,6 +104,7 @@ namespace Minetix.Slink
 
             // The plain XML is encrypted before writing; LoadGame must decrypt with the matching
             // BMGLibrary routine.
+            Directory.CreateDirectory(Path.GetDirectoryName(FILENAME));
             File.WriteAllText(FILENAME, BMGLibrary.Utility.EncryptData(sb.ToString()), Encoding.UTF8);
         }
 

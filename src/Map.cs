@@ -342,9 +342,9 @@ namespace Minetix.Slink
         {
             for (int i = 0; i < Rooms.Count; i++)
             {
-                // Skips the current and adjacent rooms, which DrawFirstPass draws in full;
-                // AdjacentRoomIndex is excluded even when no adjacent room is drawn.
-                if (!i.Equals(player.CurrentRoom) && !i.Equals(AdjacentRoomIndex))
+                // Skips the current room and the adjacent room while it is drawn, which
+                // DrawFirstPass draws in full.
+                if (!i.Equals(player.CurrentRoom) && !(bDrawAdjacentRoom && i.Equals(AdjacentRoomIndex)))
                 {
                     if (Rooms[i].Level.Equals(player.CurrentLevel))
                     {

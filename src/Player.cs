@@ -383,6 +383,7 @@ namespace Minetix.Slink
 
             // Go through each of the bounding spheres that make the room and
             // see if any of them intersect that ray, if they do, shorten the flashlight range
+            float nearestWall = FLASHLIGHT_RANGE;
             for (int i = 0; i < currentRoom.RoomBoundingSpheres.Count; i++)
             {
 
@@ -390,15 +391,13 @@ namespace Minetix.Slink
                 // farther away than the max range of the flashlight
                 wallIntersect = this.viewRay.Intersects(currentRoom.RoomBoundingSpheres[i]);
                 // A null intersection (the ray misses) compares as false, so only a real hit
-                // closer than the full range shortens the beam.
-                if (wallIntersect < FLASHLIGHT_RANGE && wallIntersect.HasValue)
+                // closer than the full range, and than any wall found before, shortens the beam.
+                if (wallIntersect < nearestWall && wallIntersect.HasValue)
                 {
+                    nearestWall = wallIntersect.Value;
 
                     // Give the intersection distance a minimum of 15% of the light's initial range
                     this.flashlight.Range = 1.25f * (FLASHLIGHT_RANGE * MathHelper.Clamp((float)wallIntersect.Value / FLASHLIGHT_RANGE, .15f, 1f));
-                    // Only the first sphere in list order that the ray hits is used, not
-                    // necessarily the nearest.
-                    break;
 
                 }
             }

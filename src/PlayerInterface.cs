@@ -371,11 +371,11 @@ namespace Minetix.Slink
                 ICON_COLOR, 0.0f, Vector2.Zero, ICON_SCALE, SpriteEffects.None, 0);
             SpriteBatch.Draw(Texture, runPosition, new Rectangle(3 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
                 ICON_COLOR, 0.0f, Vector2.Zero, ICON_SCALE, SpriteEffects.None, 0);
-            SpriteBatch.Draw(Texture, disarmPosition, new Rectangle(4 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
+            SpriteBatch.Draw(Texture, disarmPosition, new Rectangle(5 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
                 ICON_COLOR, 0.0f, Vector2.Zero, ICON_SCALE, SpriteEffects.None, 0);
             SpriteBatch.Draw(Texture, lockpickPosition, new Rectangle(2 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
                 ICON_COLOR, 0.0f, Vector2.Zero, ICON_SCALE, SpriteEffects.None, 0);
-            SpriteBatch.Draw(Texture, actionPosition, new Rectangle(5 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
+            SpriteBatch.Draw(Texture, actionPosition, new Rectangle(4 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
                 ICON_COLOR, 0.0f, Vector2.Zero, ICON_SCALE, SpriteEffects.None, 0);
             SpriteBatch.Draw(Texture, sprayPosition, new Rectangle(0 * ICON_SIZE, 0, ICON_SIZE, ICON_SIZE),
                 ICON_COLOR, 0.0f, Vector2.Zero, ICON_SCALE, SpriteEffects.None, 0);

@@ -424,9 +424,9 @@ namespace Minetix.Slink
 
             for (int i = 0; i < objects.Count; i++)
             {
-                if (objects[i].Type != Constants.ObjectTypes.PILLAR && objects[i].Type != Constants.ObjectTypes.DISPLAY ||
-                    objects[i].Type == Constants.ObjectTypes.STATIC_WINDOW &&
-                    (objects[i].Orientation != Constants.Orientation.SE || objects[i].Orientation != Constants.Orientation.SW))
+                if (objects[i].Type != Constants.ObjectTypes.PILLAR && objects[i].Type != Constants.ObjectTypes.DISPLAY &&
+                    !(objects[i].Type == Constants.ObjectTypes.STATIC_WINDOW &&
+                    (objects[i].Orientation == Constants.Orientation.SE || objects[i].Orientation == Constants.Orientation.SW)))
                     objects[i].Draw();
             }
             for (int i = 0; i < guards.Count; i++)
@@ -577,7 +577,6 @@ namespace Minetix.Slink
         private void CreateDoors(XmlNodeList doorList)
         {
             Vector2 pos = Vector2.Zero;
-            int newLevelIndex = 0; // Non-zero only if the XML says so, for stair points and other point of access positions
             beams = new List<Beam>();
             doors = new List<Door>(doorList.Count);
             for (int i = 0; i < doorList.Count; i++)
@@ -589,6 +588,7 @@ namespace Minetix.Slink
                 bool unlocked = Convert.ToBoolean(Convert.ToInt32(doorList[i].SelectSingleNode("UNLOCKED").InnerText));
                 bool beam = Convert.ToBoolean(Convert.ToInt32(doorList[i].SelectSingleNode("BEAM").InnerText));
                 Vector2 destination = Vector2.Zero;
+                int newLevelIndex = 0; // Non-zero only if the XML says so, for stair points and other point of access positions
 
                 if (location == Constants.Orientation.NE)
                 {
@@ -720,7 +720,6 @@ namespace Minetix.Slink
             Color color = Color.White;
             Texture2D texture = null;
             float size = 0f;
-            bool isFlourescent = false;
             Vector2 pos = Vector2.Zero;
 
             lights = new List<LightSource>(lightList.Count);
@@ -733,6 +732,7 @@ namespace Minetix.Slink
 
                 float rotation = 0f;
                 SpriteEffects axis = SpriteEffects.None;
+                bool isFlourescent = false;
 
                 if (location == Constants.Orientation.NE)
                 {

@@ -136,9 +136,8 @@ namespace Minetix.Slink
             vecToTarget.Normalize();
 
             // Cone test: the target is visible when the angle between facing and target is at most
-            // fov radians. With an unnormalised diagonal facing the dot product grows by about
-            // 1.41, widening the cone.
-            return (Vector3.Dot(facingFirst, vecToTarget) >= Math.Cos(fov));
+            // fov radians. The facing is normalised, as diagonal facings are about 1.41 long.
+            return (Vector3.Dot(Vector3.Normalize(facingFirst), vecToTarget) >= Math.Cos(fov));
         }
 
         private bool PlayerSeen(Vector2 currLocation, Player player, float currDirection, Room room, Ray viewRay)

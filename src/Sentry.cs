@@ -297,12 +297,12 @@ namespace Minetix.Slink
             {
                 wallIntersect = viewRay.Intersects(room.RoomBoundingSpheres[i]);
 
-                if (wallIntersect < FLASHLIGHT_RANGE)
+                if (wallIntersect < flashlight.Range)
                 {
                     // Shortens the beam to the wall distance but never below 15%. A wall at 30
-                    // gives 125 × 0.24 = 30, and a wall at 10 gives 125 × 0.15 = 18.75.
+                    // gives 125 × 0.24 = 30, and a wall at 10 gives 125 × 0.15 = 18.75. Each nearer
+                    // wall shortens it again, so the nearest one is kept.
                     flashlight.Range = FLASHLIGHT_RANGE * MathHelper.Clamp((float)wallIntersect / FLASHLIGHT_RANGE, 0.15f, 1.0f);
-                    break;
                 }
             }
 
@@ -592,8 +592,10 @@ namespace Minetix.Slink
                 if (nextNodeIndex >= PatrolPath.Count)
                     nextNodeIndex = 0;
 
-                if (nextRoomIndex >= RoomIndexes.Count)
-                    nextRoomIndex = 0;
+                // The room index runs from 1 to the waypoint count, so on the way back to the
+                // first waypoint the guard is still in the last waypoint's room.
+                if (nextRoomIndex > RoomIndexes.Count)
+                    nextRoomIndex = 1;
             }
 
             //advance the animation frame

@@ -96,6 +96,8 @@ namespace Minetix.Slink
         private string hintText = string.Empty;
 
         System.Timers.Timer actionTimer;
+        // Set on the timer's thread when actionTimer fires; HandleGameState then runs HandleAction.
+        private volatile bool stairsDue;
 
         public static bool IsWideScreen = false;
         public static bool IsFullScreen = false;
@@ -189,8 +191,9 @@ namespace Minetix.Slink
             // The centre is used as the cursor's first position.
             centerScreen = new Vector2(viewportWidth / 2, viewportHeight / 2);
 
-            // The handler is attached once, and HandleAction runs every time the timer is started.
-            actionTimer.Elapsed += new ElapsedEventHandler(HandleAction);
+            // The handler is attached once. It only flags the firing, and HandleAction then runs on
+            // the game's thread in HandleGameState.
+            actionTimer.Elapsed += delegate { stairsDue = true; };
 
             base.Initialize();
         }
@@ -207,9 +210,9 @@ namespace Minetix.Slink
         /// <param name="e">The Event object</param>
         private void HandleAction(object sender, ElapsedEventArgs e)
         {
-            // This runs when actionTimer fires, on a System.Timers thread rather than inside
-            // Update. actionIndex must already hold the chosen stair door, which
-            // HandleObjectManipulation sets just before it starts the timer.
+            // This runs in HandleGameState once actionTimer has fired. actionIndex must already hold
+            // the chosen stair door, which HandleObjectManipulation sets just before it starts the
+            // timer.
             player.CurrentAction = Constants.PlayerActions.USE_STAIRS;
 
             // Position and level are read from the door while CurrentRoom still names the room the
@@ -408,10 +411,10 @@ namespace Minetix.Slink
                 int xCamTravel = globalX - lastGlobalX;
                 int yCamTravel = globalY - lastGlobalY;
 
-                // The distance is cast to byte, which keeps only the low eight bits of its integer
-                // part. Opacity grows with that value: a distance of 50 gives (50/100)*255 = 127.
-                float distance = (byte)Vector2.Distance(player.Position,
-                    new Vector2(clickPosition.X - globalX + xCamTravel, clickPosition.Y - globalY + yCamTravel));
+                // The distance is capped at 100 so the opacity stays within a byte. Opacity grows with
+                // it: a distance of 50 gives (50/100)*255 = 127.
+                float distance = Math.Min(100f, Vector2.Distance(player.Position,
+                    new Vector2(clickPosition.X - globalX + xCamTravel, clickPosition.Y - globalY + yCamTravel)));
                 byte opacity = (byte)((distance / 100f) * 255f);
 
                 if (IsFullScreen)
@@ -449,6 +452,9 @@ namespace Minetix.Slink
             FailedSteal = false;
             WrongObjective = false;
             awaitingTarget = false;
+            // A stair move still waiting from the last level is dropped with it.
+            actionTimer.Stop();
+            stairsDue = false;
             if (gameMessage != null)
             {
                 gameMessage.TipIndex = 0;
@@ -678,9 +684,9 @@ namespace Minetix.Slink
             for (int i = 0; i < map.Rooms.Count; i++)
             {
                 // Walls of other rooms are drawn to the lightmap only if those rooms are on the
-                // player's level and within range. The current room and the adjacent room are left
-                // out.
-                if (!i.Equals(player.CurrentRoom) && !i.Equals(map.AdjacentRoomIndex))
+                // player's level and within range. The current room and the adjacent room, while it
+                // is drawn, are left out.
+                if (!i.Equals(player.CurrentRoom) && !(map.bDrawAdjacentRoom && i.Equals(map.AdjacentRoomIndex)))
                 {
                     if (map.Rooms[i].Level.Equals(player.CurrentLevel) && map.CheckRoomRange(i, player))
                     {
@@ -1170,8 +1176,8 @@ namespace Minetix.Slink
                 settings.MusicValue.ToString(),
                 settings.SoundValue.ToString(),
                 settings.IsFullScreen.ToString());
-            // Overwrites the whole file. The directory must already exist, otherwise WriteAllText
-            // throws.
+            // Overwrites the whole file, making its directory first if it is missing.
+            Directory.CreateDirectory(Path.GetDirectoryName(FILENAME));
             System.IO.File.WriteAllText(FILENAME, s.ToString());
         }
 
@@ -2006,9 +2012,8 @@ namespace Minetix.Slink
         #region LoadGameSettings
         private void LoadGameSettings()
         {
-            // An empty file leaves the default settings. A missing file makes ReadAllText throw
-            // FileNotFoundException, which this method does not catch.
-            string configs = System.IO.File.ReadAllText(FILENAME);
+            // An empty or missing file leaves the default settings.
+            string configs = System.IO.File.Exists(FILENAME) ? System.IO.File.ReadAllText(FILENAME) : string.Empty;
 
             if (configs.Length > 0)
             {
@@ -2161,6 +2166,14 @@ namespace Minetix.Slink
                 sound.Play(Constants.MAIN_GAME_CUE_ALT);
             }
 
+            // The stair move waits for the game's own update, so nothing reads the player or the
+            // map while it changes them.
+            if (stairsDue)
+            {
+                HandleAction(actionTimer, null);
+                stairsDue = false;
+            }
+
             // Reset the camera on frame.
             this.globalX = (int)(Constants.FIXED_DRAWING_WIDTH / 2 - player.Position.X);
             this.globalY = (int)(Constants.FIXED_DRAWING_HEIGHT / 2 - player.Position.Y);
@@ -2217,8 +2230,8 @@ namespace Minetix.Slink
 
             // Update the player interface.
             ui.Update(globalX, globalY);
-            // Update the game timer.
-            gameTimer.Update(gameTime.TotalGameTime.Seconds - previousSecs);
+            // Update the game timer. Seconds runs from 0 to 59, so the step is taken modulo a minute.
+            gameTimer.Update((gameTime.TotalGameTime.Seconds - previousSecs + 60) % 60);
 
             // Choosing the wrong item ends the level as a loss. map.Update runs once more so the
             // message is in place before the state changes.

@@ -231,9 +231,6 @@ namespace Minetix.Slink
                 Position.Y - (WindowTexture.Height) + globalY);
             Vector2 textSize = Font.MeasureString(s);
             text.Position = new Vector2(position.X - textSize.X / 2,position.Y - textSize.Y/2);
-            // The text is drawn before the batch below, in its own pass, so the backing texture,
-            // at alpha 100, lands over the text rather than under it.
-            text.Draw(s, Color.Gold);
             if (SlinkGame.IsFullScreen)
                 SpriteBatch.Begin(SpriteSortMode.Deferred,
                     BlendState.NonPremultiplied,
@@ -247,6 +244,9 @@ namespace Minetix.Slink
                 new Vector2(MessageTexture.Width / 2f, MessageTexture.Height / 2f),
                 1.0f, SpriteEffects.None, 0f);
             SpriteBatch.End();
+            // The text is drawn after the batch above, in its own pass, so the backing texture,
+            // at alpha 100, sits under it.
+            text.Draw(s, Color.Gold);
         }//method
         public BoundingSphere GetBoundingSphere()
         {

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Minetix.Slink;
@@ -53,6 +56,7 @@ namespace Slink.Tests
                 Vector2 click = s.Screen(s.Do(() => guard.Position));
                 s.Click(click);
                 AssertPinched(s, "SECURITY GUARD");
+                AssertTheBeamEndsAtTheNearestWall(s, guard, room, 1f);
             });
         }
 
@@ -81,6 +85,27 @@ namespace Slink.Tests
             {
                 s.StartLevel(0);
                 Sentry sentry = s.Do(() => s.Map.Sentries[0]);
+                // A round through the archway into the next room: on the way back from its last
+                // waypoint a sentry is still in that waypoint's room.
+                s.Do(() =>
+                {
+                    Room first = s.Map.Rooms[sentry.CurrentRoom];
+                    Door arch = first.Doors.Find(d => d.Type == Constants.DoorTypes.OPEN_ARCHWAY);
+                    Room second = s.Map.Rooms[arch.ConnectsTo];
+                    Vector2 door = new Vector2(arch.GetBoundingSphere().Center.X, arch.GetBoundingSphere().Center.Y);
+                    Sentry round = new Sentry(new List<Vector2> { Inside(door, Centre(first), 40), Inside(door, Centre(second), 40) },
+                        new List<int> { first.Index, second.Index }, first.Level);
+                    GameTime step = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.01));
+                    bool started = false;
+                    for (int i = 0; i < 2000 && !(started && s.Get<byte>("nextNodeIndex", round) == 0); i++)
+                    {
+                        round.Update(step, s.Player, s.Map.Rooms, s.Message);
+                        started |= s.Get<byte>("nextNodeIndex", round) == 1;
+                    }
+                    Assert.Equal(0, s.Get<byte>("nextNodeIndex", round));
+                    round.Update(step, s.Player, s.Map.Rooms, s.Message);
+                    Assert.Equal(second.Index, round.CurrentRoom);
+                });
                 s.Place(s.Do(() => Inside(sentry.Position, Centre(s.Map.Rooms[sentry.CurrentRoom]), 70)), sentry.CurrentRoom);
                 Stopwatch watch = Stopwatch.StartNew();
                 while (s.State == "GAME" && watch.Elapsed.TotalSeconds < 60)
@@ -91,6 +116,7 @@ namespace Slink.Tests
                     s.WaitFor(() => s.State != "GAME", 2);
                 }
                 AssertPinched(s, "SECURITY GUARD");
+                AssertTheBeamEndsAtTheNearestWall(s, sentry, s.Do(() => s.Map.Rooms[sentry.CurrentRoom]), 1f);
             });
         }
 
@@ -122,7 +148,16 @@ namespace Slink.Tests
             GameSession.Play(s =>
             {
                 s.StartLevel(1);
-                s.Do(() => s.Get<GameTimer>("gameTimer").Time = new DateTime(1, 1, 1, 1, 0, 2));
+                // Two seconds left and a frame that takes seven, from 0:58 of game time to 1:05:
+                // the clock stops at nought, and runs out.
+                s.Do(() =>
+                {
+                    s.Get<GameTimer>("gameTimer").Time = new DateTime(1, 1, 1, 1, 0, 2);
+                    s.Set("previousSecs", 58);
+                    typeof(SlinkGame).GetMethod("HandleGameState", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(s.Game, new object[] { new GameTime(TimeSpan.FromSeconds(65), TimeSpan.FromSeconds(0.02)) });
+                    Assert.Equal(new DateTime(1, 1, 1, 1, 0, 0), s.Get<GameTimer>("gameTimer").Time);
+                });
                 s.Until(() => s.State == "LOSE_GAME", "time to run out", 10);
                 s.Do(() =>
                 {
@@ -158,6 +193,8 @@ namespace Slink.Tests
                 s.Until(() => s.Player.NoiseLevel == 20, "running footsteps");
                 s.ChooseAction(ui => ui.GetRunBoundingBox(s.Player));
                 Assert.False(s.Do(() => s.Player.IsRunning));
+                // The flashlight's beam reaches a quarter past the nearest wall it meets.
+                AssertTheBeamEndsAtTheNearestWall(s, s.Player, s.Do(() => s.Map.Rooms[s.Player.CurrentRoom]), 1.25f);
             });
         }
 
@@ -182,6 +219,12 @@ namespace Slink.Tests
                     Assert.Equal(uses - 1, s.Do(() => (int)s.Player.SprayCount));
                     s.Until(() => !s.Player.bUseSpray, "the spray to finish", 40);
                     Assert.True(s.Do(() => beam.DrawBeam), "the beam shows after spray " + (6 - uses));
+                    // Each slot of the can's pool holds a particle of its own, and the live ones are counted.
+                    s.Do(() =>
+                    {
+                        Assert.Equal(s.Player.spray.Capacity, s.Player.spray.particles.Distinct().Count());
+                        Assert.Equal(s.Player.spray.particles.Count(p => p.IsAlive), s.Player.spray.numberOfActiveParticles);
+                    });
                 }
                 s.ChooseAction(ui => ui.GetSprayBoundingBox(s.Player));
                 s.Do(() =>
@@ -203,6 +246,18 @@ namespace Slink.Tests
                 s.Until(() => !s.Player.InLight, "the player hidden");
                 Walk(s, s.Do(() => room.Lights[0].Position));
                 s.Until(() => s.Player.InLight, "the player lit");
+
+                // In a room that lists a fluorescent tube before a wall lamp, only the tube flickers.
+                s.Do(() =>
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.LoadXml("<ROOM><ID>0</ID><NAME>Hall</NAME><TYPE>0</TYPE><X>0</X><Y>0</Y><WIDTH>200</WIDTH><HEIGHT>200</HEIGHT><LIGHTS>" +
+                        "<LIGHT><LOCATION>4</LOCATION><POS_X>100</POS_X><POS_Y>0</POS_Y><TYPE>7</TYPE></LIGHT>" +
+                        "<LIGHT><LOCATION>0</LOCATION><POS_X>50</POS_X><POS_Y>-40</POS_Y><TYPE>0</TYPE></LIGHT></LIGHTS></ROOM>");
+                    Room hall = new Room(doc.DocumentElement, 0, "Ground Floor");
+                    Assert.True(s.Get<bool>("Flicker", hall.Lights[0]));
+                    Assert.False(s.Get<bool>("Flicker", hall.Lights[1]));
+                });
             });
         }
 
@@ -297,6 +352,44 @@ namespace Slink.Tests
             Beam doorBeam = beam;
             Vector3 centre = s.Do(() => doorBeam.ParentDoor.GetBoundingSphere().Center);
             return new Vector2(centre.X, centre.Y);
+        }
+
+        /// <summary>
+        /// Stands a player, guard or sentry 60 units from a wall sphere of its room, facing it
+        /// from the room's centre, where the view ray meets spheres at several distances; with the
+        /// room's spheres listed either way round, the flashlight's range (125, times the stretch)
+        /// is cut at the nearest of them.
+        /// </summary>
+        private static void AssertTheBeamEndsAtTheNearestWall(GameSession s, object watcher, Room room, float stretch)
+        {
+            s.Do(() =>
+            {
+                Type type = watcher.GetType();
+                Vector2 target = Vector2.Zero, from = Vector2.Zero;
+                foreach (BoundingSphere wall in room.RoomBoundingSpheres)
+                {
+                    target = new Vector2(wall.Center.X, wall.Center.Y);
+                    from = Inside(target, Centre(room), 60);
+                    Ray aim = new Ray(new Vector3(from, 0), Vector3.Normalize(new Vector3(target - from, 0)));
+                    if (room.RoomBoundingSpheres.Select(b => aim.Intersects(b)).Where(h => h.HasValue).Select(h => Math.Round(h.Value, 1)).Distinct().Count() > 1)
+                    {
+                        break;
+                    }
+                }
+                type.GetProperty("Position").SetValue(watcher, from);
+                type.GetProperty("Direction").SetValue(watcher, (float)(Math.Atan2(target.Y - from.Y, target.X - from.X) + MathHelper.TwoPi) % MathHelper.TwoPi);
+                MethodInfo adjust = type.GetMethod("AdjustFlashlight", BindingFlags.Instance | BindingFlags.NonPublic);
+                object[] args = adjust.GetParameters().Length == 1 ? new object[] { room } : new object[] { target, room };
+                for (int order = 0; order < 2; order++)
+                {
+                    adjust.Invoke(watcher, args);
+                    Ray ray = s.Get<Ray>("viewRay", watcher);
+                    List<float> hits = room.RoomBoundingSpheres.Select(b => ray.Intersects(b)).Where(h => h.HasValue).Select(h => h.Value).ToList();
+                    Assert.True(hits.Max() - hits.Min() > 0.1f, "the beam meets walls at one distance only");
+                    Assert.Equal(stretch * 125f * MathHelper.Clamp(hits.Min() / 125f, 0.15f, 1f), s.Get<LightSource>("flashlight", watcher).Range, 3);
+                    room.RoomBoundingSpheres.Reverse();
+                }
+            });
         }
 
         private static void AssertPinched(GameSession s, string name)

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Minetix.Slink;
 using Xunit;
@@ -127,6 +128,8 @@ namespace Slink.Tests
                 s.Do(() => timer.Interval = 3000);
                 ClickWorld(s, stairsCenter);
                 Assert.True(s.Do(() => timer.Enabled && s.Player.CurrentLevel == floor), "the stairs did not wait for the action timer");
+                // The move waits for the game's own update: a frame that outlasts the timer sees no change.
+                Assert.Equal(floor, s.Do(() => { Thread.Sleep(3500); return s.Player.CurrentLevel; }));
                 s.Until(() => s.Player.CurrentLevel == stairs.DestinationLevel, "the other floor", 10);
                 s.Do(() =>
                 {
@@ -157,6 +160,8 @@ namespace Slink.Tests
                 s.ChooseAction(ui => ui.GetDisarmBoundingBox(s.Player));
                 ClickWorld(s, Center(alarm.GetBoundingSphere()));
                 s.Until(() => alarm.Disarmed, "the alarm to be disarmed", Constants.DISARM + 20);
+                // An alarm on a north-east wall is drawn centred on its position, and is hit there.
+                Assert.Equal(new Vector3(100, 50, 0), s.Do(() => new AlarmSystem(new Vector2(100, 50), Constants.Orientation.NE).GetBoundingSphere().Center));
 
                 int artRoom = s.Do(() => s.Map.ObjectiveRoomIndex);
                 Objective art = s.Do(() => s.Map.Rooms[artRoom].ObjectiveList[s.Map.ObjectiveArtIndex]);

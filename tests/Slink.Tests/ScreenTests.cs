@@ -131,6 +131,9 @@ namespace Slink.Tests
                     Assert.Equal(0.05f, Volumes(s)["Game"]);
                 });
             }, keepData: true);
+            // A first start, with no settings file yet, keeps the default settings.
+            File.Delete(SettingsFile);
+            GameSession.Play(s => Assert.Equal("BOOT", s.State), keepData: true);
         }
 
         [Fact]
@@ -166,6 +169,23 @@ namespace Slink.Tests
                 s.Click(s.Do(() => load.GetLoadBoundingBox()));
                 s.Until(() => s.State == "DIALOG" && s.Map.Title == LevelName(1), "chapter 1's intro");
                 Assert.Equal(1, s.Do(() => s.Get<int>("CurrentLevel")));
+
+                // Where the Data folder is gone, a save makes it again.
+                string data = Path.GetDirectoryName(SettingsFile);
+                Directory.Move(data, data + ".away");
+                try
+                {
+                    s.Do(() => load.SaveGame(2));
+                    Assert.True(File.Exists(Path.Combine(data, "saves.dat")));
+                }
+                finally
+                {
+                    if (Directory.Exists(data))
+                    {
+                        Directory.Delete(data, true);
+                    }
+                    Directory.Move(data + ".away", data);
+                }
             });
         }
 
