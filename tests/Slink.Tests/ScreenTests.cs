@@ -131,7 +131,7 @@ namespace Slink.Tests
                     Assert.Equal(0.05f, Volumes(s)["Game"]);
                 });
             }, keepData: true);
-            // A first start, with no settings file yet, keeps the default settings.
+            // A first start, with no settings file yet, reaches the boot screen.
             File.Delete(SettingsFile);
             GameSession.Play(s => Assert.Equal("BOOT", s.State), keepData: true);
         }
