@@ -75,17 +75,17 @@ namespace Minetix.Slink
         {
             // Default origin is the bottom-left corner; NE switches to the texture centre and
             // flips, which changes where the sprite lands relative to Position.
-            Vector2 ULOrigin = new Vector2(0, Texture.Height);
+            Vector2 origin = new Vector2(0, Texture.Height);
             this.axis = SpriteEffects.None;
 
             if (this.Orientation.Equals(Constants.Orientation.NE))
             {
                 this.axis = SpriteEffects.FlipHorizontally;
-                ULOrigin = new Vector2(Texture.Width / 2f, Texture.Height / 2f);
+                origin = new Vector2(Texture.Width / 2f, Texture.Height / 2f);
             }
 
             // Keeps the highlight lined up with the sprite origin chosen for this frame.
-            this.Highlight.Origin = ULOrigin;
+            this.Highlight.Origin = origin;
 
             // Full screen draws through SlinkGame.matrix to scale the fixed drawing area; windowed
             // mode draws unscaled.
@@ -98,7 +98,7 @@ namespace Minetix.Slink
                 SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             }
 
-            SpriteBatch.Draw(Texture, new Vector2(this.Position.X + globalX, this.Position.Y + globalY), null, Color.White, 0.0f, ULOrigin, 1.0f, this.axis, 0f);   // foreground
+            SpriteBatch.Draw(Texture, new Vector2(this.Position.X + globalX, this.Position.Y + globalY), null, Color.White, 0.0f, origin, 1.0f, this.axis, 0f);   // foreground
 
             SpriteBatch.End();
 

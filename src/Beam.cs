@@ -113,11 +113,11 @@ namespace Minetix.Slink
 
         public bool BeamTripped(Player player)
         {
-            float distancePlayer = Vector2.DistanceSquared(player.Position, Position);
-            float distanceBeam = Vector2.DistanceSquared(player.Position, new Vector2(ParentDoor.GetBoundingSphere().Center.X, ParentDoor.GetBoundingSphere().Center.Y));
+            float distanceToBeam = Vector2.DistanceSquared(player.Position, Position);
+            float distanceToDoor = Vector2.DistanceSquared(player.Position, new Vector2(ParentDoor.GetBoundingSphere().Center.X, ParentDoor.GetBoundingSphere().Center.Y));
             
             // Both conditions are required; being near the door alone does not trip the beam.
-            if (distanceBeam < PARENT_DISTANCE && distancePlayer < BEAM_DISTANCE )
+            if (distanceToDoor < PARENT_DISTANCE && distanceToBeam < BEAM_DISTANCE )
             {
                 return true;
             }

@@ -281,45 +281,45 @@ namespace Minetix.Slink
 
         private Ray CreateRay()
         {
-            Vector3 tempVec;
+            Vector3 rayDirection;
             // Only exact multiples of 45 degrees after rounding choose a diagonal or axis; any
             // other angle falls through to Right. The diagonal vectors are not normalised.
             float dirDegrees = (float)Math.Round(MathHelper.ToDegrees(this.Direction));      
 
             if (dirDegrees.Equals(45.0f) || dirDegrees.Equals(-315.0f))
             {
-                tempVec = new Vector3(1.0f, 1.0f, 0.0f);
+                rayDirection = new Vector3(1.0f, 1.0f, 0.0f);
             }
             else if (dirDegrees.Equals(90.0f) || dirDegrees.Equals(-270.0f))
             {
-                tempVec = Vector3.Up;
+                rayDirection = Vector3.Up;
             }
             else if (dirDegrees.Equals(135.0f) || dirDegrees.Equals(-225.0f))
             {
-                tempVec = new Vector3(-1.0f, 1.0f, 0.0f);
+                rayDirection = new Vector3(-1.0f, 1.0f, 0.0f);
             }
             else if (dirDegrees.Equals(180.0f) || dirDegrees.Equals(-180.0f))
             {
-                tempVec = Vector3.Left;
+                rayDirection = Vector3.Left;
             }
             else if (dirDegrees.Equals(225.0f) || dirDegrees.Equals(-135.0f))
             {
-                tempVec = new Vector3(-1.0f, -1.0f, 0.0f);
+                rayDirection = new Vector3(-1.0f, -1.0f, 0.0f);
             }
             else if (dirDegrees.Equals(270.0f) || dirDegrees.Equals(-90.0f))
             {
-                tempVec = Vector3.Down;
+                rayDirection = Vector3.Down;
             }
             else if (dirDegrees.Equals(315.0f) || dirDegrees.Equals(-45.0f))
             {
-                tempVec = new Vector3(1.0f, -1.0f, 0.0f);
+                rayDirection = new Vector3(1.0f, -1.0f, 0.0f);
             }
             else
             {
-                tempVec = Vector3.Right;
+                rayDirection = Vector3.Right;
             }
 
-            return new Ray(new Vector3(this.position, 0.0f), tempVec);
+            return new Ray(new Vector3(this.position, 0.0f), rayDirection);
         }
 
         /// <summary>
@@ -329,17 +329,17 @@ namespace Minetix.Slink
         private void TrackPlayer(GameTime gameTime, bool InSameRoom, Player player,
             Room room)
         {
-            Vector2 vec2;
-            vec2.X = 0.0f;
-            vec2.Y = 0.0f;
+            Vector2 velocityVec;
+            velocityVec.X = 0.0f;
+            velocityVec.Y = 0.0f;
 
             // The guard walks toward the noise only while it is farther than the track distance
             // and the player is in this room; otherwise it starts scanning.
             if (Vector2.DistanceSquared(soundLocation, this.Position) > Constants.TRACK_DISTANCE_SQUARED && InSameRoom.Equals(true))
             {
                 // Calculates the X and Y units of velocity tracked on the player.
-                vec2 = this.soundLocation - this.Position;  // calculate the difference
-                vec2.Normalize();  // normalize it to get a vector
+                velocityVec = this.soundLocation - this.Position;  // calculate the difference
+                velocityVec.Normalize();  // normalize it to get a vector
 
                 // Determine our animation frame.
                 if (this.time > 0.3f)
@@ -371,19 +371,19 @@ namespace Minetix.Slink
 
                 // Since velocity units are real numbers, we must cast the
                 // X and Y units to determine the direction we're facing.
-                if (vec2.Length() > 0.0f)
+                if (velocityVec.Length() > 0.0f)
                 {
-                    vec2.Normalize();
+                    velocityVec.Normalize();
                 }
                 // Each rounded component is -1, 0 or 1. Casting -1 to byte gives 255, which is why
                 // DetermineDirection compares against 255. If both round to 0, no branch matches
                 // and the direction stays the same.
-                this.DetermineDirection((byte)Math.Round(vec2.X),
-                    (byte)Math.Round(vec2.Y));
+                this.DetermineDirection((byte)Math.Round(velocityVec.X),
+                    (byte)Math.Round(velocityVec.Y));
 
                 this.Flashlight.Rotation = this.Direction;
                 // Speed is 50 units per second, independent of frame rate.
-                this.Position += (vec2 * (float)gameTime.ElapsedGameTime.TotalSeconds *
+                this.Position += (velocityVec * (float)gameTime.ElapsedGameTime.TotalSeconds *
                     50.0f);
 
                 // Check to see if we've seen or heard the player.

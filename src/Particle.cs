@@ -77,10 +77,10 @@ namespace Minetix.Slink
 
             // Spawn box centred on EmitPosition; for example, EmitPosition (100,50) with EmitRange
             // (20,10) picks from (90,45) to (110,55).
-            Vector2 range = this.Parent.EmitPosition - (this.Parent.EmitRange * 0.50f),
-                    r2    = this.Parent.EmitPosition + (this.Parent.EmitRange * 0.50f);
+            Vector2 min = this.Parent.EmitPosition - (this.Parent.EmitRange * 0.50f),
+                    max = this.Parent.EmitPosition + (this.Parent.EmitRange * 0.50f);
 
-            Position = Utility.GetRandomVector2(range, r2);
+            Position = Utility.GetRandomVector2(min, max);
 
             // Only X is offset by the radius, spreading spawns across a horizontal band of width 2
             // * EmitRadius.X.

@@ -314,7 +314,7 @@ namespace Minetix.Slink
         /// <returns></returns>
         private Ray CreateRay()
         {
-            Vector3 vector;
+            Vector3 rayDirection;
 
             float angle = (float)Math.Round(MathHelper.ToDegrees(Direction));
 
@@ -322,24 +322,24 @@ namespace Minetix.Slink
             // accepted, so 315 and -45 map to the same diagonal. Any other angle, including 0 and
             // 360, falls back to Right.
             if (angle.Equals(45) || angle.Equals(-315))
-                vector = new Vector3(1, 1, 0);
+                rayDirection = new Vector3(1, 1, 0);
             else if (angle.Equals(90) || angle.Equals(-270))
-                vector = Vector3.Up;
+                rayDirection = Vector3.Up;
             else if (angle.Equals(135) || angle.Equals(-225))
-                vector = new Vector3(-1, 1, 0);
+                rayDirection = new Vector3(-1, 1, 0);
             else if (angle.Equals(180) || angle.Equals(-180))
-                vector = Vector3.Left;
+                rayDirection = Vector3.Left;
 
             else if (angle.Equals(225) || angle.Equals(-135))
-                vector = new Vector3(-1, -1, 0);
+                rayDirection = new Vector3(-1, -1, 0);
             else if (angle.Equals(270) || angle.Equals(-90))
-                vector = Vector3.Down;
+                rayDirection = Vector3.Down;
             else if (angle.Equals(315) || angle.Equals(-45))
-                vector = new Vector3(1, -1, 0);
+                rayDirection = new Vector3(1, -1, 0);
             else
-                vector = Vector3.Right;
+                rayDirection = Vector3.Right;
 
-            return new Ray(new Vector3(position, 0), vector);
+            return new Ray(new Vector3(position, 0), rayDirection);
         }
 
         private void AdjustFlashlight(Vector2 mousePos, Room currentRoom)

@@ -284,12 +284,12 @@ namespace Minetix.Slink
                         
             flashlight.Range = FLASHLIGHT_RANGE;
 
-            Vector3 rayNormalized;
-            rayNormalized.X = (float)Math.Cos((double)flashlight.Rotation);
-            rayNormalized.Y = (float)Math.Sin((double)flashlight.Rotation);
-            rayNormalized.Z = 0.0f;
+            Vector3 rayDirection;
+            rayDirection.X = (float)Math.Cos((double)flashlight.Rotation);
+            rayDirection.Y = (float)Math.Sin((double)flashlight.Rotation);
+            rayDirection.Z = 0.0f;
 
-            viewRay = new Ray(new Vector3(position, 0.0f), Vector3.Normalize(rayNormalized));
+            viewRay = new Ray(new Vector3(position, 0.0f), Vector3.Normalize(rayDirection));
 
             //check this ray against each room collection,
             //loop through all the collections too find the closest wall and adjust the flashlight appropriately
@@ -312,7 +312,7 @@ namespace Minetix.Slink
         // create a ray facing the current direction
         private Ray CreateRay()
         {
-            Vector3 rayNormalized;
+            Vector3 rayDirection;
 
             // Rounding to whole degrees lets exact comparisons match the eight compass headings in
             // both positive and negative form. Any other angle falls back to facing right.
@@ -320,23 +320,23 @@ namespace Minetix.Slink
 
             // The diagonal vectors are not normalized, so their length is √2.
             if (actualDirection.Equals(45f) || actualDirection.Equals(-315f))
-                rayNormalized = new Vector3(1, 1, 0);
+                rayDirection = new Vector3(1, 1, 0);
             else if (actualDirection.Equals(90f) || actualDirection.Equals(-270f))
-                rayNormalized = Vector3.Up;
+                rayDirection = Vector3.Up;
             else if (actualDirection.Equals(135f) || actualDirection.Equals(-225f))
-                rayNormalized = new Vector3(-1, 1, 0);
+                rayDirection = new Vector3(-1, 1, 0);
             else if (actualDirection.Equals(180f) || actualDirection.Equals(-180f))
-                rayNormalized = Vector3.Left;
+                rayDirection = Vector3.Left;
             else if (actualDirection.Equals(225f) || actualDirection.Equals(-135f))
-                rayNormalized = new Vector3(-1, -1, 0);
+                rayDirection = new Vector3(-1, -1, 0);
             else if (actualDirection.Equals(270f) || actualDirection.Equals(-90f))
-                rayNormalized = Vector3.Down;
+                rayDirection = Vector3.Down;
             else if (actualDirection.Equals(315f) || actualDirection.Equals(-45f))
-                rayNormalized = new Vector3(1, -1, 0);
+                rayDirection = new Vector3(1, -1, 0);
             else
-                rayNormalized = Vector3.Right;
+                rayDirection = Vector3.Right;
 
-            return new Ray(new Vector3(position, 0.0f), rayNormalized);
+            return new Ray(new Vector3(position, 0.0f), rayDirection);
 
         }//___________________________________________________________
 

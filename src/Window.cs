@@ -105,7 +105,7 @@ namespace Minetix.Slink
             Vector2 origin = new Vector2(0,DoorTexture.Height);
             Vector2 position = new Vector2(Position.X + globalX,
                 Position.Y + globalY + WALL_BOUNDING_SPHERE_DIAMETER);
-            int i = 4;
+            int frameIndex = 4;
             // NE and SW share a mirrored sprite. A right-edge origin at the frame width plus a
             // (+5, +2.5) nudge keeps the flipped frame on the same wall spot.
             if (Orientation.Equals(Constants.Orientation.NE) ||
@@ -125,7 +125,7 @@ namespace Minetix.Slink
                     BlendState.NonPremultiplied,
                     null, null, null, null);
             SpriteBatch.Draw(DoorTexture, position,
-                new Rectangle((int)(i*WINDOW_FRAME_WIDTH),0,(int)WINDOW_FRAME_WIDTH,DoorTexture.Height),
+                new Rectangle((int)(frameIndex*WINDOW_FRAME_WIDTH),0,(int)WINDOW_FRAME_WIDTH,DoorTexture.Height),
                 new Color(HighlightColor.R,HighlightColor.G,HighlightColor.B,(byte)190),
                 0, origin, 1.0f, axis, 0f);
             SpriteBatch.End();
