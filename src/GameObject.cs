@@ -254,7 +254,7 @@ namespace Minetix.Slink
             Color color = Color.White;
             // By default the sprite is anchored at its bottom-left corner, so Position marks where
             // it meets the floor.
-            Vector2 origin = new Vector2(0, (float)Texture.Height);
+            Vector2 origin = new Vector2(0, Texture.Height);
 
 
             // NE and SW reuse the NW/SE art mirrored. Flipping around a corner would shift the

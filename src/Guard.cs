@@ -272,7 +272,7 @@ namespace Minetix.Slink
                 if (wallIntersect < flashlight.Range && wallIntersect != null)
                 {
                     flashlight.Range = FLASHLIGHT_RANGE * MathHelper.Clamp((
-                        (float)wallIntersect.Value / FLASHLIGHT_RANGE), 0.15f, 1.0f);
+                        wallIntersect.Value / FLASHLIGHT_RANGE), 0.15f, 1.0f);
                 }
             }
 
@@ -426,7 +426,7 @@ namespace Minetix.Slink
             else if (X.Equals(1) &&
                      Y.Equals(255))
             {
-                this.direction = (float)(MathHelper.ToRadians(315));
+                this.direction = MathHelper.ToRadians(315);
                 this.curRow = 1;
             }
                 // top
@@ -557,7 +557,7 @@ namespace Minetix.Slink
             {
                 velocityVec.Y = velocityVec.Y + 1.0f;
                 velocityVec.X = velocityVec.X - 1.0f;
-                this.direction = (System.Single)(3.0f * Math.PI / 4.0f);
+                this.direction = (float)(3.0f * Math.PI / 4.0f);
                 this.curRow = 5;
             }
                 // below -> bottom left
@@ -566,7 +566,7 @@ namespace Minetix.Slink
             {
                 velocityVec.Y = velocityVec.Y + 1.0f;
                 velocityVec.X = velocityVec.X + 1.0f;
-                this.direction = (System.Single)(Math.PI / 4.0f);
+                this.direction = (float)(Math.PI / 4.0f);
                 this.curRow = 7;
             }
                 // above -> bottom left
@@ -575,7 +575,7 @@ namespace Minetix.Slink
             {
                 velocityVec.Y = velocityVec.Y - 1.0f;
                 velocityVec.X = velocityVec.X + 1.0f;
-                this.direction = (System.Single)(7.0f * Math.PI / 4.0f);
+                this.direction = (float)(7.0f * Math.PI / 4.0f);
                 this.curRow = 1;
             }
                 // above -> top right
@@ -584,7 +584,7 @@ namespace Minetix.Slink
             {
                 velocityVec.Y = velocityVec.Y - 1.0f;
                 velocityVec.X = velocityVec.X - 1.0f;
-                this.direction = (System.Single)(5.0f * Math.PI / 4.0f);
+                this.direction = (float)(5.0f * Math.PI / 4.0f);
                 this.curRow = 3;
             }
             else
@@ -610,7 +610,7 @@ namespace Minetix.Slink
                          Math.Round(diff.Y).Equals(0))
                 {
                     velocityVec.X = velocityVec.X + 1;
-                    this.direction = (float)(0.0f);
+                    this.direction = 0.0f;
                     this.curRow = 0;
                 }
                     // above -> top
@@ -753,8 +753,8 @@ namespace Minetix.Slink
         public void Draw(int globalX, int globalY)
         {
             // Sets the origin of the rotation around the center of our sprite.
-            Vector2 origin = new Vector2((float)Constants.FRAME_WIDTH,
-                (float)Constants.SECURITY_FRAME_HEIGHT) / 2.0f;
+            Vector2 origin = new Vector2(Constants.FRAME_WIDTH,
+                Constants.SECURITY_FRAME_HEIGHT) / 2.0f;
             // Draws the guard to the screen at the appropriate animation frame.
             if (SlinkGame.IsFullScreen)
             {
@@ -775,16 +775,16 @@ namespace Minetix.Slink
             SpriteBatch.Draw(Texture, new Vector2(this.Position.X + globalX,
                 this.Position.Y + globalY),
                 new Rectangle(this.curFrame * Constants.FRAME_WIDTH, this.curRow *
-                    Constants.SECURITY_FRAME_HEIGHT, (int)Constants.FRAME_WIDTH,
-                    (int)Constants.SECURITY_FRAME_HEIGHT), Constants.SHADOW_COLOR,
+                    Constants.SECURITY_FRAME_HEIGHT, Constants.FRAME_WIDTH,
+                    Constants.SECURITY_FRAME_HEIGHT), Constants.SHADOW_COLOR,
                     this.shadowRotation, new Vector2(Constants.FRAME_WIDTH / 2,
-                    (float)Constants.SECURITY_FRAME_HEIGHT), this.shadowScale, 
+                    Constants.SECURITY_FRAME_HEIGHT), this.shadowScale, 
                     SpriteEffects.None, 1.0f);
             SpriteBatch.Draw(Texture, new Vector2(this.Position.X + globalX,
                 this.Position.Y + globalY),
                 new Rectangle(this.curFrame * Constants.FRAME_WIDTH, this.curRow *
-                    Constants.SECURITY_FRAME_HEIGHT, (int)Constants.FRAME_WIDTH,
-                    (int)Constants.SECURITY_FRAME_HEIGHT), Color.White, 0.0f, 
+                    Constants.SECURITY_FRAME_HEIGHT, Constants.FRAME_WIDTH,
+                    Constants.SECURITY_FRAME_HEIGHT), Color.White, 0.0f, 
                     origin, 1.0f, SpriteEffects.None, 0.0f);
             SpriteBatch.End();
         }

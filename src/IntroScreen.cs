@@ -107,7 +107,7 @@ namespace Minetix.Slink
         public Rectangle GetBoundingBox()
         {
             return new Rectangle((int)((Constants.FIXED_DRAWING_WIDTH / 2.0f) - (ContTexture.Width / 2.0f)),
-                                 (int)(Constants.FIXED_DRAWING_HEIGHT - 100),
+                                 Constants.FIXED_DRAWING_HEIGHT - 100,
                                  ContTexture.Width,
                                  ContTexture.Height);
         }

@@ -86,9 +86,9 @@ namespace Minetix.Slink
             // * EmitRadius.X.
             if(Parent.EmitRadius != Vector2.Zero)
             {
-                float angle = Utility.GetRandomFloat((float)0.0f, (float)(2 * Math.PI));
+                float angle = Utility.GetRandomFloat(0.0f, (float)(2 * Math.PI));
 
-                Position = new Vector2(Position.X + (float)Math.Sin((double)angle) * this.Parent.EmitRadius.X,
+                Position = new Vector2(Position.X + (float)Math.Sin(angle) * this.Parent.EmitRadius.X,
                                        Position.Y);
             }
 

@@ -378,7 +378,7 @@ namespace Minetix.Slink
 
 
             // Do this by creating a ray that starts at the player's position
-            Vector3 dir = new Vector3((float)Math.Cos((double)this.flashlight.Rotation), (float)Math.Sin((double)this.flashlight.Rotation), 0);
+            Vector3 dir = new Vector3((float)Math.Cos(this.flashlight.Rotation), (float)Math.Sin(this.flashlight.Rotation), 0);
             this.viewRay = new Ray(new Vector3(position, 0), Vector3.Normalize(dir));
 
             // Go through each of the bounding spheres that make the room and
@@ -397,7 +397,7 @@ namespace Minetix.Slink
                     nearestWall = wallIntersect.Value;
 
                     // Give the intersection distance a minimum of 15% of the light's initial range
-                    this.flashlight.Range = 1.25f * (FLASHLIGHT_RANGE * MathHelper.Clamp((float)wallIntersect.Value / FLASHLIGHT_RANGE, .15f, 1f));
+                    this.flashlight.Range = 1.25f * (FLASHLIGHT_RANGE * MathHelper.Clamp(wallIntersect.Value / FLASHLIGHT_RANGE, .15f, 1f));
 
                 }
             }
@@ -784,7 +784,7 @@ namespace Minetix.Slink
 
             if (bUseSpray)
             {
-                this.NoiseLevel = (byte)5;
+                this.NoiseLevel = 5;
                 this.spray.Update(gameTime, Direction, globalX, globalY);
 
                 // Beams are revealed only after the can has emitted all its particles. They appear
@@ -869,8 +869,8 @@ namespace Minetix.Slink
                     new Rectangle(
                     curFrame * Constants.FRAME_WIDTH,
                     curRow * Constants.FRAME_HEIGHT,
-                    (int)Constants.FRAME_WIDTH,
-                    (int)Constants.FRAME_HEIGHT),
+                    Constants.FRAME_WIDTH,
+                    Constants.FRAME_HEIGHT),
                     Color.White,
                     0,
                     center,
@@ -884,8 +884,8 @@ namespace Minetix.Slink
                     new Rectangle(
                     curFrame * Constants.FRAME_WIDTH,
                     curRow * Constants.FRAME_HEIGHT,
-                    (int)Constants.FRAME_WIDTH,
-                    (int)Constants.FRAME_HEIGHT),
+                    Constants.FRAME_WIDTH,
+                    Constants.FRAME_HEIGHT),
                     Constants.SHADOW_COLOR,
                     shadowRotation,
                     new Vector2(Constants.FRAME_WIDTH / 2, Constants.FRAME_HEIGHT),
@@ -920,8 +920,8 @@ namespace Minetix.Slink
                    new Vector2(Constants.FIXED_DRAWING_WIDTH / 2, (Constants.FIXED_DRAWING_HEIGHT / 2) + LOCATOR_HEIGHT),
                    new Rectangle(0,
                    8 * Constants.FRAME_HEIGHT,
-                   (int)Constants.FRAME_WIDTH,
-                   (int)Constants.FRAME_HEIGHT),
+                   Constants.FRAME_WIDTH,
+                   Constants.FRAME_HEIGHT),
                    targetColor,
                    this.direction - MathHelper.ToRadians(90),
                    center,
@@ -1019,8 +1019,8 @@ namespace Minetix.Slink
         {
             boundingBox = new Rectangle((int)(Position.X - (Constants.FRAME_WIDTH / 2)),
                                         (int)(Position.Y - (Constants.FRAME_HEIGHT / 2)),
-                                        (int)(Constants.FRAME_WIDTH),
-                                        (int)(Constants.FRAME_HEIGHT));
+                                        Constants.FRAME_WIDTH,
+                                        Constants.FRAME_HEIGHT);
 
             return boundingBox;
         }

@@ -264,8 +264,8 @@ namespace Minetix.Slink
         public override Vector3 GetFacingVector(float currDirection)
         {
             Vector3 result;
-            result.X = (float)Math.Cos((double)flashlight.Rotation);
-            result.Y = (float)Math.Sin((double)flashlight.Rotation);
+            result.X = (float)Math.Cos(flashlight.Rotation);
+            result.Y = (float)Math.Sin(flashlight.Rotation);
             result.Z = 0.0f;
             return Vector3.Normalize(result);
         }
@@ -285,8 +285,8 @@ namespace Minetix.Slink
             flashlight.Range = FLASHLIGHT_RANGE;
 
             Vector3 rayDirection;
-            rayDirection.X = (float)Math.Cos((double)flashlight.Rotation);
-            rayDirection.Y = (float)Math.Sin((double)flashlight.Rotation);
+            rayDirection.X = (float)Math.Cos(flashlight.Rotation);
+            rayDirection.Y = (float)Math.Sin(flashlight.Rotation);
             rayDirection.Z = 0.0f;
 
             viewRay = new Ray(new Vector3(position, 0.0f), Vector3.Normalize(rayDirection));
@@ -400,7 +400,7 @@ namespace Minetix.Slink
             }
             else
             {
-                Direction = (float)Math.Atan2((double)(soundLocation.Y - Position.Y), (double)(soundLocation.X - Position.X));
+                Direction = (float)Math.Atan2(soundLocation.Y - Position.Y, soundLocation.X - Position.X);
                 CurrentAction = Constants.EnemyActions.SCAN;
             }
         }//______________________________________________________________________________
@@ -672,14 +672,14 @@ namespace Minetix.Slink
 
                 if (test < distance * distance )
                 {
-                    distance = (float)Math.Sqrt((double)test);
+                    distance = (float)Math.Sqrt(test);
                     closestSource = room.Lights[i];
                 }
             }
 
             if (closestSource != null)
             {
-                float tempShadowRot = (float)Math.Atan2((double)(closestSource.Position.Y - this.Position.Y), (double)(closestSource.Position.X - this.Position.X));
+                float tempShadowRot = (float)Math.Atan2(closestSource.Position.Y - this.Position.Y, closestSource.Position.X - this.Position.X);
 
                 // Guards against NaN by keeping the previous shadow rather than storing an invalid
                 // rotation.
@@ -719,8 +719,8 @@ namespace Minetix.Slink
             SpriteBatch.Draw(Texture, new Vector2(Position.X + globalX, Position.Y + globalY),
                                             new Rectangle(this.curFrame * Constants.FRAME_WIDTH,
                                                             this.curRow * Constants.SECURITY_FRAME_HEIGHT,
-                                                            (int)Constants.FRAME_WIDTH, 
-                                                            (int)Constants.SECURITY_FRAME_HEIGHT), Constants.SHADOW_COLOR,
+                                                            Constants.FRAME_WIDTH, 
+                                                            Constants.SECURITY_FRAME_HEIGHT), Constants.SHADOW_COLOR,
                                             shadowRotation,
                                             new Vector2(Constants.FRAME_WIDTH / 2, Constants.SECURITY_FRAME_HEIGHT),
                                             shadowScale,
@@ -731,8 +731,8 @@ namespace Minetix.Slink
             SpriteBatch.Draw(Texture, new Vector2(Position.X + globalX, Position.Y + globalY),
                                             new Rectangle(this.curFrame * Constants.FRAME_WIDTH,
                                                             this.curRow * Constants.SECURITY_FRAME_HEIGHT,
-                                                            (int)Constants.FRAME_WIDTH,
-                                                            (int)Constants.SECURITY_FRAME_HEIGHT), Color.White,
+                                                            Constants.FRAME_WIDTH,
+                                                            Constants.SECURITY_FRAME_HEIGHT), Color.White,
                                             0f,
                                             center,
                                             1f,

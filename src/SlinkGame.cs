@@ -469,7 +469,7 @@ namespace Minetix.Slink
             }
 
             // If Level was loaded successfully.
-            if (map.LoadLevel((int)CurrentLevel))
+            if (map.LoadLevel(CurrentLevel))
             {
                 // Build the objective list from the map data.
 
@@ -2204,7 +2204,7 @@ namespace Minetix.Slink
             }
 
             // Update player.
-            player.Update(gameTime, globalX, globalY, map, new Vector2((float)mouseX - (float)globalX, (float)mouseY - (float)globalY), sound);
+            player.Update(gameTime, globalX, globalY, map, new Vector2(mouseX - globalX, mouseY - globalY), sound);
             map.Update(player, globalX, globalY, gameTime, gameMessage);
             map.UpdateSentry(player, gameTime, gameMessage, sound);
 
