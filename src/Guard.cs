@@ -160,8 +160,6 @@ namespace Minetix.Slink
         public void Update(GameTime gameTime, Player player, Room room,
             GameMessage gameMessage, SoundManager sound)
         {
-            Vector2 currentVelocity = Vector2.Zero;  // holds our velocity
-
             // add to our timer variables
             this.time += (float)gameTime.ElapsedGameTime.TotalSeconds;
             this.footstepTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -244,8 +242,7 @@ namespace Minetix.Slink
             Vector3 directionVec = new Vector3(
                 (float)Math.Cos(this.flashlight.Rotation),
                 (float)Math.Sin(this.flashlight.Rotation), 0.0f);
-            directionVec = Vector3.Normalize(directionVec);
-            return directionVec;
+            return Vector3.Normalize(directionVec);
         }
 
         #endregion

@@ -1140,8 +1140,6 @@ namespace Minetix.Slink
                     break;
 
                 case Constants.PlayerActions.STEAL:
-                    Objective objective = (Objective)gameObject;
-                    
                         this.bInAction = true;
                         actionObject = gameObject;
                         progressBar.Time = (int)Constants.STEAL;
@@ -1151,8 +1149,6 @@ namespace Minetix.Slink
                     break;
 
                 case Constants.PlayerActions.DISARM:
-                    AlarmSystem alarm = (AlarmSystem)gameObject;
-                 
                         this.bInAction = true;
                         actionObject = gameObject;
                         progressBar.Time = (int)Constants.DISARM;

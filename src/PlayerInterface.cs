@@ -350,12 +350,10 @@ namespace Minetix.Slink
 
             // The floor and room lines are each centred by their own font's width, and they sit
             // below the level banner that DrawLevelHUD has just drawn.
-            Vector2 position = new Vector2(Constants.FIXED_DRAWING_WIDTH / 2f - Font.MeasureString(floor).X / 2f, 38f);
-            Location.Position = position;
+            Location.Position = new Vector2(Constants.FIXED_DRAWING_WIDTH / 2f - Font.MeasureString(floor).X / 2f, 38f);
             Location.Draw(floor, Color.Gold);
 
-            position = new Vector2(Constants.FIXED_DRAWING_WIDTH / 2f - SubFont.MeasureString(room).X / 2f, 70f);
-            SubLocation.Position = position;
+            SubLocation.Position = new Vector2(Constants.FIXED_DRAWING_WIDTH / 2f - SubFont.MeasureString(room).X / 2f, 70f);
             SubLocation.Draw(room, Color.WhiteSmoke);
         }
 

@@ -650,8 +650,6 @@ namespace Minetix.Slink
         /// <param name="door">The Door to open.</param>
         public void OpenDoorway(Door door)
         {
-            List<BoundingSphere> roomSpheres = this.RoomBoundingSpheres;
-
             for (int i = 0; i < RoomBoundingSpheres.Count; i++)
             {
                 float dist = Vector3.Distance(door.GetBoundingSphere().Center, RoomBoundingSpheres[i].Center);
@@ -662,13 +660,11 @@ namespace Minetix.Slink
                     // the four after it. The door keeps them so CloseDoorway can put them back.
                     // Five spheres spaced 10 apart span 50 px, the same spacing as the wall slots.
                     // GetRange throws if fewer than five spheres remain from i onward.
-                    door.SphereList = roomSpheres.GetRange(i, 5);
-                    roomSpheres.RemoveRange(i, 5);
+                    door.SphereList = RoomBoundingSpheres.GetRange(i, 5);
+                    RoomBoundingSpheres.RemoveRange(i, 5);
                     break;
                 }
             }
-
-            RoomBoundingSpheres = roomSpheres;
         }
 
         /// <summary>

@@ -263,8 +263,7 @@ namespace Minetix.Slink
             {
                 tempPosition = new Vector2(Position.X + 21, Position.Y - 14);
             }
-            BoundingSphere sphere = new BoundingSphere(new Vector3(tempPosition, 0), 24);
-            return sphere;
+            return new BoundingSphere(new Vector3(tempPosition, 0), 24);
         }//method
         #endregion
         #region PRIVATE METHODS
