@@ -80,7 +80,7 @@ namespace Minetix.Slink
                                   null, null, null, null);
             }
 
-            SpriteBatch.Draw(Texture, Position, new Rectangle(curFrame * 32, 0, 32, 32), Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
+            SpriteBatch.Draw(Texture, Position, new Rectangle(curFrame * WIDTH, 0, WIDTH, HEIGHT), Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
             SpriteBatch.End();
         }
     }

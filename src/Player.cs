@@ -586,13 +586,13 @@ namespace Minetix.Slink
                 // DetermineDirection. Decrementing row 0 wraps the byte to 255, which is then
                 // turned into 7.
                 curRow++;
-                NoiseLevel = 2;
+                NoiseLevel = (byte)Constants.NoiseValues.TURNING;
             }
             else if (diff < 0)
             {
                 Direction += MathHelper.ToRadians(45);
                 curRow--;
-                NoiseLevel = 2;
+                NoiseLevel = (byte)Constants.NoiseValues.TURNING;
             }
 
             // A single 45 degree turn from 0 gives a negative value, which is brought back into
@@ -668,7 +668,7 @@ namespace Minetix.Slink
                 {
 					if (IsRunning)
 					{
-						this.NoiseLevel = 20;
+						this.NoiseLevel = (byte)Constants.NoiseValues.RUNNING;
 						waitTime = 0.1f;
 						moveSpeed = Constants.PLAYER_RUN_RATE;
 
@@ -677,7 +677,7 @@ namespace Minetix.Slink
 					}
 					else
 					{
-						this.NoiseLevel = 2;
+						this.NoiseLevel = (byte)Constants.NoiseValues.SNEAKING;
 						waitTime = 0.2f;
 						moveSpeed = Constants.PLAYER_SNEAK_RATE;
 
@@ -723,7 +723,7 @@ namespace Minetix.Slink
                 {
                     Position = LastPosition;
                     curFrame = 0;
-                    NoiseLevel = 1;
+                    NoiseLevel = (byte)Constants.NoiseValues.STILL;
                     bMove = false;
 
                 }
@@ -784,7 +784,7 @@ namespace Minetix.Slink
 
             if (bUseSpray)
             {
-                this.NoiseLevel = 5;
+                this.NoiseLevel = (byte)Constants.NoiseValues.SPRAY;
                 this.spray.Update(gameTime, Direction, globalX, globalY);
 
                 // Beams are revealed only after the can has emitted all its particles. They appear
@@ -817,7 +817,7 @@ namespace Minetix.Slink
 
             // Listening requires a fully idle player. Noise level 1 is only set when a move ends,
             // so listening waits until the player has stopped after moving.
-            if (NoiseLevel.Equals(1) && !bMove && !bInAction && !IsRunning)
+            if (NoiseLevel.Equals((byte)Constants.NoiseValues.STILL) && !bMove && !bInAction && !IsRunning)
                 IsListening = true;
             else
                 IsListening = false;
@@ -1069,7 +1069,7 @@ namespace Minetix.Slink
 
         private void DisarmAlarm(AlarmSystem alarm)
         {
-            this.NoiseLevel = 5;
+            this.NoiseLevel = (byte)Constants.NoiseValues.DISARM;
 
             alarm.Disarmed = true;
             this.CurrentAction = Constants.PlayerActions.NONE;
@@ -1078,7 +1078,7 @@ namespace Minetix.Slink
         private void PickLock(Door door)
         {
 
-            this.NoiseLevel = 4;
+            this.NoiseLevel = (byte)Constants.NoiseValues.LOCKPICK;
 
             door.Unlocked = true;
 
@@ -1093,7 +1093,7 @@ namespace Minetix.Slink
 
         private void Steal(Objective objective)
         {
-            this.NoiseLevel = 3;
+            this.NoiseLevel = (byte)Constants.NoiseValues.STEAL;
 
             objective.Accomplished = true;
             this.StolenObjective = objective;
@@ -1135,7 +1135,7 @@ namespace Minetix.Slink
                         actionObject = gameObject;
                         progressBar.Time = (int)Constants.PICK_LOCK;
 
-                        this.NoiseLevel = 4;
+                        this.NoiseLevel = (byte)Constants.NoiseValues.LOCKPICK;
                     }
                     break;
 
@@ -1144,7 +1144,7 @@ namespace Minetix.Slink
                         actionObject = gameObject;
                         progressBar.Time = (int)Constants.STEAL;
                         
-                        this.NoiseLevel = 3;
+                        this.NoiseLevel = (byte)Constants.NoiseValues.STEAL;
 
                     break;
 
@@ -1153,7 +1153,7 @@ namespace Minetix.Slink
                         actionObject = gameObject;
                         progressBar.Time = (int)Constants.DISARM;
                         
-                        this.NoiseLevel = 5;
+                        this.NoiseLevel = (byte)Constants.NoiseValues.DISARM;
                     
                     break;
 
@@ -1172,7 +1172,7 @@ namespace Minetix.Slink
                         SprayCount--;
                         spray = new Aerosol(this, SpriteBatch, SprayTexture);
 
-                        this.NoiseLevel = 5;
+                        this.NoiseLevel = (byte)Constants.NoiseValues.SPRAY;
 
                         CurrentAction = Constants.PlayerActions.NONE;
                     }

@@ -134,18 +134,18 @@ namespace Minetix.Slink
                     activeIconPosition = new Vector2(player.Position.X + globalX, player.Position.Y + 20f + globalY);
                     break;
                 case Constants.PlayerActions.DISARM:
-                    activeIconPosition = new Vector2(player.Position.X + 64f * ICON_SCALE + globalX, player.Position.Y + globalY);
+                    activeIconPosition = new Vector2(player.Position.X + ICON_SIZE * ICON_SCALE + globalX, player.Position.Y + globalY);
                     break;
                 case Constants.PlayerActions.PICKLOCK:
                     activeIconPosition = new Vector2(player.Position.X - 2f * (ICON_SIZE * ICON_SCALE) + globalX, player.Position.Y + globalY);
                     break;
                 case Constants.PlayerActions.STEAL:
                     activeIconPosition = new Vector2(player.Position.X - 2f * (ICON_SIZE * ICON_SCALE) + globalX,
-                        player.Position.Y - 64f * ICON_SCALE + globalY);
+                        player.Position.Y - ICON_SIZE * ICON_SCALE + globalY);
                     break;
                 case Constants.PlayerActions.SPRAY:
-                    activeIconPosition = new Vector2(player.Position.X + 64f * ICON_SCALE + globalX,
-                        player.Position.Y - 64f * ICON_SCALE + globalY);
+                    activeIconPosition = new Vector2(player.Position.X + ICON_SIZE * ICON_SCALE + globalX,
+                        player.Position.Y - ICON_SIZE * ICON_SCALE + globalY);
                     break;
             }
         }

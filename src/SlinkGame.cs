@@ -678,7 +678,7 @@ namespace Minetix.Slink
             GraphicsDevice.SetRenderTarget(lightMap);
 
             // Clear the lightmap.
-            GraphicsDevice.Clear(new Color(12, 12, 12, 255));
+            GraphicsDevice.Clear(Constants.PLAYER_IN_SHADOWS_COLOR);
 
             // Draw all walls.
             for (int i = 0; i < map.Rooms.Count; i++)
@@ -2181,7 +2181,7 @@ namespace Minetix.Slink
             // Reset noise level to walking.
             if (!player.bInAction && !player.bUseSpray)
             {
-                player.NoiseLevel = 1;
+                player.NoiseLevel = (byte)Constants.NoiseValues.STILL;
             }
 
             // Update Mouse.
