@@ -51,10 +51,7 @@ namespace Minetix.Slink
 
         // player flashlight values
         public static float FLASHLIGHT_RANGE = 150.0f;          // distance that flashlight beam travels
-        /// <summary>
-        /// Measured from the flashlight position, not from the player.
-        /// </summary>
-        public static float PLAYER_HEARING_RANGE = 150.0f;      // distance that player can hear noises (from flashlight location)
+        public static float PLAYER_HEARING_RANGE = 150.0f;      // distance that player can hear noises
         public static Byte NOISE_MODIFIER = 50;                 // make it easier to see/hear noise meter
 
         // player argon spray
@@ -63,11 +60,11 @@ namespace Minetix.Slink
         // player action ranges
         public static float ACTION_RANGE = 40.0f;               // distance that player can perform an action on an object
 
-        // player action completion speeds (in milliseconds)
+        // player action completion times (in seconds)
         public static float STEAL = 15.0f;                      // how fast player can steal an item
         /// <summary>
-        /// These STEAL, DISARM and PICK_LOCK values are speeds: a higher value means the action
-        /// finishes faster.
+        /// The progress bar counts these STEAL, DISARM and PICK_LOCK values down one a second, so a
+        /// higher value means the action takes longer.
         /// </summary>
         public static float DISARM = 20.0f;                     // how fast player can disarm alarm system
         public static float PICK_LOCK = 10.0f;                  // how fast player can pick lock on a door

@@ -231,8 +231,6 @@ namespace Minetix.Slink
                 pos = new Vector2(Position.X + globalX + 5, Position.Y + globalY + WALL_BOUNDING_SPHERE_DIAMETER + 2.5f);
             }
 
-            // SaveState keeps the device render state for other drawing sharing the frame, at some
-            // cost per call.
             if (SlinkGame.IsFullScreen == true)
             {
                 SpriteBatch.Begin   (SpriteSortMode.Deferred,

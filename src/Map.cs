@@ -235,8 +235,8 @@ namespace Minetix.Slink
         /// Update information about which room the player is in, how each room should react to gameplay, etc.
         /// </summary>
         /// <param name="player">The human player</param>
-        /// <param name="globalX">Observed screen width</param>
-        /// <param name="globalY">Observed screen height</param>
+        /// <param name="globalX">Horizontal camera offset that centres the view on the player</param>
+        /// <param name="globalY">Vertical camera offset that centres the view on the player</param>
         /// <param name="gameTime"></param>
         public void Update(Player player, int globalX, int globalY, GameTime gameTime, GameMessage gameMessage)
         {

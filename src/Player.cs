@@ -792,7 +792,7 @@ namespace Minetix.Slink
                 // orientation the spray direction covers.
                 if (spray.totalParticlesEmitted >= spray.Capacity)
                 {
-                    // Open any doors that should be opened
+                    // Show the beam of each doorway the spray reached
                     for (int i = 0; i < map.Rooms[CurrentRoom].Beams.Count; i++)
                     {
 

@@ -301,7 +301,7 @@ namespace Minetix.Slink
                 SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null);
             
             // The polaroid, the non-theft picture and the text all share the same -5 degree tilt.
-            // Their origins step 2 pixels per layer so they stay stacked on the photo.
+            // Their positions step 2 and then 4 pixels per layer so they stay stacked on the photo.
             SpriteBatch.Draw(PolaroidTexture, new Vector2(850f, 20f),
                 null, new Color((byte)255, (byte)255, (byte)255, (byte)200), MathHelper.ToRadians(-5f), Vector2.Zero, 1.0f, SpriteEffects.None, 0);
 

@@ -65,8 +65,8 @@ namespace Minetix.Slink
         public int CurrentLevel = 0;
 
         /// <summary>
-        /// Both indices wrap to 0 separately when they reach the end of their list. Paths longer
-        /// than 255 nodes overflow the byte.
+        /// nextNodeIndex wraps to 0 at the end of the path; nextRoomIndex runs from 1 to the room
+        /// count and wraps to 1. Paths longer than 255 nodes overflow the byte.
         /// </summary>
         private byte nextNodeIndex = 0;
         private byte nextRoomIndex = 0;
