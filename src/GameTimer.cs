@@ -41,13 +41,6 @@ namespace Minetix.Slink
                             Time = new DateTime(1, 1, 1, 1, 0, 0);
                         }
 
-                        // Only a negative step of exactly -59 also subtracts a minute; every other
-                        // value just adjusts seconds.
-                        if (secsPassed == -59)
-                        {
-                            Time = Time.AddMinutes(-1);
-                        }
-
                         // The timer turns red below one minute remaining and stays red until
                         // ResetTimer.
                         if (Time.Minute < 1)
